@@ -251,7 +251,7 @@ namespace WaveLib
 				// as a simple check for conformance to the shape profile, create an output file with the weighted noise.
 				// this can be verified quickly in matlab.					
 	              
-				System.IO.FileStream myFile = new System.IO.FileStream("C:\\sigpro.dat", System.IO.FileMode.Create);
+				System.IO.FileStream myFile = new System.IO.FileStream(Path.Combine(Path.GetTempPath(), "sigpro.dat"), System.IO.FileMode.Create);
 				System.IO.StreamWriter myWriter = new System.IO.StreamWriter(myFile);
 
 				// Writes the samples to the file.
@@ -399,7 +399,7 @@ namespace WaveLib
 				// as a simple check for conformance to the shape profile, create an output file with the weighted noise.
 				// this can be verified quickly in matlab.					
 	              
-				System.IO.FileStream myFile = new System.IO.FileStream("C:\\sigpro.dat", System.IO.FileMode.Create);
+				System.IO.FileStream myFile = new System.IO.FileStream(Path.Combine(Path.GetTempPath(), "sigpro.dat"), System.IO.FileMode.Create);
 				System.IO.StreamWriter myWriter = new System.IO.StreamWriter(myFile);
 
 				// Writes the samples to the file.

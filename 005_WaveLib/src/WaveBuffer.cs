@@ -94,7 +94,7 @@ namespace WaveLib
       {
         byte[] buf = inMs.ToArray();
         basestream  = new System.IO.MemoryStream(buf);
-        ms = new System.IO.MemoryStream(buf);
+        ms = new System.IO.MemoryStream(inMs.ToArray());
         ms.Seek(0, System.IO.SeekOrigin.Begin);
 
         basewriter = new System.IO.BinaryWriter(basestream);
