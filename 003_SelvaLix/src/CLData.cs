@@ -4,7 +4,7 @@ namespace SelvaLix
 {
 	public class CLData
 	{
-		public Stim Stimulus;
+		public Stim s;
 		public float Max;
 		public float Min;
 		public float[] arrMin = new float[3];
@@ -16,7 +16,7 @@ namespace SelvaLix
 		public int MaxLoudness=45;
 		public CLData()
 		{
-			Stimulus=null;
+			s=null;
 			Max=-1;
 			Min=-1;
 		}

@@ -114,8 +114,8 @@ namespace SelvaLix
 			graph2.BackgroundColor=Color.White;
 			graph2.ForeColor=Color.Red;
 			graph1.ForeColor=Color.Blue;
-			graph1.listLines.Add(new GLine());
-			graph2.listLines.Add(new GLine());
+			graph1.AddLine(graph1.ForeColor);
+			graph2.AddLine(graph2.ForeColor);
 			graph2.bFFT=true;
 		}
 

@@ -11,7 +11,7 @@ namespace SelvaLix
 		/// RandomOrder, CurrentResponse and strAction stay null until assigned. The hit, catch,
 		/// false and miss counters start at zero.
 		/// </summary>
-		public double Variance2;
+		public double V2;
 		public Stim CurrentStim;
 		public ArrayList PreviousStims;
 		public int nCurrentGame;
@@ -35,7 +35,7 @@ namespace SelvaLix
 		public int nCalDb;
 		public double Variance1;
 		public double StdErr;
-		public int Frequency2;
+		public int F2;
 		public int nInterval;
 		public int nCurrentInterval;
 		public int nHits;
@@ -44,7 +44,7 @@ namespace SelvaLix
 		public int nMiss;
 		public Run()
 		{
-			Variance2=0;
+			V2=0;
 			PreviousStims = new ArrayList();
 			nCurrentGame=0;
 			nTotalStims=0;
@@ -61,7 +61,7 @@ namespace SelvaLix
 			nCalDb=0;
 			Variance1=0;
 			StdErr=0;
-			Frequency2=0;
+			F2=0;
 			nInterval=-1;
 			Stims=new ArrayList();
 			CurrentStim = new Stim();
