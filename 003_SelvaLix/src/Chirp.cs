@@ -622,13 +622,7 @@ namespace SelvaLix
 				if (FileDlg.ShowDialog() == DialogResult.OK)
 				{
 					StreamReader s = new StreamReader(FileDlg.FileName);
-					graph1.ClearPtList();
-					graph2.ClearPtList();
-					graph3.ClearPtList();
-					graph2.AddLine(Color.Blue);
-					graph2.AddLine(Color.Red);
-					graph3.AddLine(Color.Blue);
-					graph3.AddLine(Color.Red);
+					ClearGraphs();
 
 					string line = s.ReadLine();
 					cprms.Level.Text = line;
@@ -648,28 +642,8 @@ namespace SelvaLix
 					double dMag = dMaxOut/(Math.Pow(2, nMaxInt-1)-1);
 					int nLevel = (int) (dLevel/dMag);
 
-					left = new ChirpCal();
-					left.Cal = new System.Collections.ArrayList();
-					left.dMaxIn = dMaxIn;
-					left.dMaxOut = dMaxOut;
-					// The cal stores the peak as an integer amplitude, not in volts. nMaxInt is
-					// also stored as a full-scale integer, not as a bit count.
-					left.dLevel = dLevel/dMag;
-					// A bit count of 16 is stored here as 32767.
-					left.nMaxInt = (int)(Math.Pow(2, nMaxInt-1)-1);
-					left.nMic = nMic;
-					left.Init();
-					left.strFile = FileDlg.FileName;
-
-					right = new ChirpCal();
-					right.Cal = new System.Collections.ArrayList();
-					right.dMaxIn = dMaxIn;
-					right.dMaxOut = dMaxOut;
-					right.dLevel = dLevel/dMag;
-					right.nMaxInt = (int) (Math.Pow(2, nMaxInt-1)-1);
-					right.nMic = nMic;
-					right.Init();
-					right.strFile = FileDlg.FileName;
+					left = NewCal(FileDlg.FileName);
+					right = NewCal(FileDlg.FileName);
 
 					// The file must follow the five parameter lines with the section headers in
 					// this order: LEFT RESPONSE, LEFT CHANNEL, RIGHT RESPONSE, RIGHT CHANNEL, each
@@ -743,6 +717,42 @@ namespace SelvaLix
 			}
 		}
 
+		/// <summary>
+		/// Empties the graphs and gives Response and 20 log (Response/Source) a left (blue) and
+		/// a right (red) line.
+		/// </summary>
+		private void ClearGraphs()
+		{
+			graph1.ClearPtList();
+			graph2.ClearPtList();
+			graph3.ClearPtList();
+			graph2.AddLine(Color.Blue);
+			graph2.AddLine(Color.Red);
+			graph3.AddLine(Color.Blue);
+			graph3.AddLine(Color.Red);
+		}
+
+		/// <summary>
+		/// One ear's calibration, still without values, from the parameters last read.
+		/// </summary>
+		private ChirpCal NewCal(string strFile)
+		{
+			double dMag = dMaxOut/(Math.Pow(2, nMaxInt-1)-1);
+			ChirpCal c = new ChirpCal();
+			c.Cal = new System.Collections.ArrayList();
+			c.dMaxIn = dMaxIn;
+			c.dMaxOut = dMaxOut;
+			// The cal stores the peak as an integer amplitude, not in volts. nMaxInt is
+			// also stored as a full-scale integer, not as a bit count.
+			c.dLevel = dLevel/dMag;
+			// A bit count of 16 is stored here as 32767.
+			c.nMaxInt = (int)(Math.Pow(2, nMaxInt-1)-1);
+			c.nMic = nMic;
+			c.Init();
+			c.strFile = strFile;
+			return c;
+		}
+
 		private void PlayChirp()
 		{
 			CalList.Clear();
@@ -760,17 +770,17 @@ namespace SelvaLix
 
 			double dMag = dMaxOut/(Math.Pow(2, nMaxInt-1)-1);
 			int nLevel = (int) (dLevel/dMag);
-			chirp.Chirp(nLevel, 16384, 1, WaveLib.WaveBuffer.Ears.STEREO, false, nSam);
+			chirp.Chirp(nLevel, 16384, 1, WaveLib.WaveBuffer.Ears.Both, false, nSam);
 
-			FileInfo fi = new FileInfo("c:\\chirp.wav");
+			FileInfo fi = new FileInfo(Path.Combine(Path.GetTempPath(), "chirp.wav"));
 			chirp.WriteWave(fi);
 			b2 = Average(chirp, true);
-			fi = new FileInfo("c:\\cal.wav");
+			fi = new FileInfo(Path.Combine(Path.GetTempPath(), "cal.wav"));
 			b2.WriteWave(fi);
 
 			// The chirp is regenerated for the left ear only, after the stereo version was written
 			// to disk and averaged. The recording of this pass becomes b1.
-			chirp.Chirp(nLevel, 16384, 1, WaveLib.WaveBuffer.Ears.LEFT, false, nSam);
+			chirp.Chirp(nLevel, 16384, 1, WaveLib.WaveBuffer.Ears.Left, false, nSam);
 			
 			// The stream is rewound so the recorder plays the new left-only chirp from its first
 			// sample.
@@ -794,7 +804,7 @@ namespace SelvaLix
 			WaveLib.WaveBuffer b1 = rec.iwbInBuff;
 			// The chirp is regenerated for the right ear before the second pass. The recorder is
 			// cleared first so that b3 holds only this response.
-			chirp.Chirp(nLevel, 16384, 1, WaveLib.WaveBuffer.Ears.RIGHT, false, nSam);
+			chirp.Chirp(nLevel, 16384, 1, WaveLib.WaveBuffer.Ears.Right, false, nSam);
 			
 			rec.Clear();
 			// The stream is rewound again before the right-ear pass, so both passes start from the
@@ -814,6 +824,83 @@ namespace SelvaLix
 			
 			rec_ReadDone(b1, b3);
 			
+		}
+
+		/// <summary>
+		/// Builds both ears' calibrations from the recordings of the left-only and right-only
+		/// chirps: each is averaged like the played chirp b2, and the spectrum of its own channel
+		/// is the ear's Response; Cal is 20 log (Response/Source) in dB. Both are one value per Hz.
+		/// </summary>
+		private void rec_ReadDone(WaveLib.WaveBuffer left, WaveLib.WaveBuffer right)
+		{
+			// The recordings stand at their end; Average reads from the current position.
+			left.ms.Seek(0, SeekOrigin.Begin);
+			right.ms.Seek(0, SeekOrigin.Begin);
+			ArrayList source = Spectrum(b2, 0);
+			this.left = NewCal("Chirp Calibration: recorded " + DateTime.Now.ToString());
+			this.left.Response = Spectrum(Average(left, true), 0);
+			this.right = NewCal(this.left.strFile);
+			this.right.Response = Spectrum(Average(right, true), 1);
+
+			ClearGraphs();
+			graph1.AddLine(Color.Green);
+			for (int i = 0; i < source.Count; i ++)
+			{
+				double s = (double) source[i];
+				this.left.Cal.Add(20*Math.Log10((double) this.left.Response[i]/s));
+				this.right.Cal.Add(20*Math.Log10((double) this.right.Response[i]/s));
+				// Plot every 8th pt, as Init does.
+				if (i%8 == 0)
+				{
+					graph1.AddPoint(0, s);
+					graph2.AddPoint(0, (double) this.left.Response[i]);
+					graph2.AddPoint(1, (double) this.right.Response[i]);
+					graph3.AddPoint(0, (double) this.left.Cal[i]);
+					graph3.AddPoint(1, (double) this.right.Cal[i]);
+				}
+			}
+			mainmenu.LeftCal = this.left;
+			mainmenu.RightCal = this.right;
+			mainmenu.SetLeftCalibration(this.left.strFile);
+			mainmenu.SetRightCalibration(this.right.strFile);
+
+			sbStatus.Text = "Done";
+			Draw();
+			this.Update();
+			ShowTest();
+		}
+
+		/// <summary>
+		/// Magnitude spectrum of one channel (0 left, 1 right) of an averaged 8192-frame sweep,
+		/// one value per Hz from 0 to nSam/2.
+		/// </summary>
+		private unsafe ArrayList Spectrum(WaveLib.WaveBuffer b, int channel)
+		{
+			int n = 8192;
+			float[] fft = new float[n];
+			BinaryReader br = new BinaryReader(b.ms);
+			b.ms.Seek(0, SeekOrigin.Begin);
+			for (int i = 0; i < n; i ++)
+			{
+				int l = br.ReadInt32();
+				int r = br.ReadInt32();
+				fft[i] = (channel == 0) ? l : r;
+			}
+			b.ms.Seek(0, SeekOrigin.Begin);
+			fixed (float* p = &fft[0])
+			{
+				SigPro.sp_rcfft(p, n);
+			}
+			ArrayList ret = new ArrayList();
+			for (int f = 0; f <= nSam/2; f ++)
+			{
+				// Bin k is at k*nSam/n Hz; entry 1 holds the Nyquist bin, so bin 0 has no
+				// imaginary part.
+				int k = Math.Min((int) Math.Round((double) f*n/nSam), n/2-1);
+				double im = (k == 0) ? 0 : fft[2*k+1];
+				ret.Add(Math.Sqrt(fft[2*k]*fft[2*k] + im*im));
+			}
+			return ret;
 		}
 
 		private void SetParams()
@@ -877,14 +964,12 @@ namespace SelvaLix
 						// With bLeft set, each sample is shifted right by 8 before it is added.
 						// For example 0x7FFF00 becomes 0x7FFF.
 						sumL += x[j].ReadInt32()>>8;
-						// sumR takes only the value from the last block, because it uses = where
-						// sumL uses +=.
-						sumR = x[j].ReadInt32()>>8;
+						sumR += x[j].ReadInt32()>>8;
 					}
 					else
 					{
 						sumL += x[j].ReadInt32();
-						sumR = x[j].ReadInt32();
+						sumR += x[j].ReadInt32();
 					}
 				}
 				// The seven-block sum is divided by 8, so the output is 7/8 of the mean. For
@@ -919,7 +1004,7 @@ namespace SelvaLix
 			double dMag = dMaxOut/(Math.Pow(2, nMaxInt-1)-1);
 			int nLevel = (int) (dLevel/dMag);
 
-			chirp.Chirp(nLevel, 16384, 1, WaveLib.WaveBuffer.Ears.STEREO, false, nSam);
+			chirp.Chirp(nLevel, 16384, 1, WaveLib.WaveBuffer.Ears.Both, false, nSam);
 
 			FileInfo fi = new FileInfo("c:\\chirp.wav");
 			chirp.WriteWave(fi);
@@ -1048,8 +1133,8 @@ namespace SelvaLix
 				player.Signals[0].Dispose();
 			}
 			player.Signals[0] = new WaveLib.WaveBuffer();
-			player.Signals[0].AmplificationType = WaveLib.AmplificationTypes.Volume;
-			player.Signals[0].Tone(nMag, freq, 0, 4000, 20, 20, WaveBuffer.Ears.STEREO, true);
+			player.Signals[0].AmplificationType = WaveLib.AmplificationTypes.Peak;
+			player.Signals[0].Tone(nMag, freq, 0, 4000, 20, 20, WaveBuffer.Ears.Both, true);
 			player.Signals[0].SetLevel((int) gain);
 			player.Signals[0].Play();
 
@@ -1119,7 +1204,7 @@ namespace SelvaLix
 					b.buffer.SetLevel(gain);
 				}
 				cs.Mix();
-				FileInfo fi = new FileInfo("C:\\Primary" + i + ".wav");
+				FileInfo fi = new FileInfo(Path.Combine(Path.GetTempPath(), "Primary" + i + ".wav"));
 				cs.buffer.WriteStereoWave(fi);
 			}
 			foreach (Stim s in mainmenu.def.SecondaryStims)
@@ -1137,7 +1222,7 @@ namespace SelvaLix
 					b.buffer.SetLevel(gain);
 				}
 				cs.Mix();
-				FileInfo fi = new FileInfo("C:\\Secondary" + i + ".wav");
+				FileInfo fi = new FileInfo(Path.Combine(Path.GetTempPath(), "Secondary" + i + ".wav"));
 				cs.buffer.WriteStereoWave(fi);
 			}
 		}

@@ -33,6 +33,7 @@ namespace SelvaLix
 		private System.Windows.Forms.MenuItem menuOptions;
 		private System.Windows.Forms.MenuItem menuTools;
 		private System.Windows.Forms.MenuItem menuGraphWav;
+		private System.Windows.Forms.MenuItem menuCalibrate;
 		private System.Windows.Forms.GroupBox groupSubject;
 		private System.Windows.Forms.Label lblName;
 		private System.Windows.Forms.Label lblBirth;
@@ -93,6 +94,7 @@ namespace SelvaLix
 			this.OptSingleScreen = new System.Windows.Forms.MenuItem();
 			this.menuTools = new System.Windows.Forms.MenuItem();
 			this.menuGraphWav = new System.Windows.Forms.MenuItem();
+			this.menuCalibrate = new System.Windows.Forms.MenuItem();
 			this.groupSubject = new System.Windows.Forms.GroupBox();
 			this.lblName = new System.Windows.Forms.Label();
 			this.txtName = new System.Windows.Forms.TextBox();
@@ -168,7 +170,8 @@ namespace SelvaLix
 			// 
 			this.menuTools.Index = 2;
 			this.menuTools.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-																					  this.menuGraphWav});
+																					  this.menuGraphWav,
+																					  this.menuCalibrate});
 			this.menuTools.Text = "&Tools";
 			// 
 			// menuGraphWav
@@ -176,6 +179,12 @@ namespace SelvaLix
 			this.menuGraphWav.Index = 0;
 			this.menuGraphWav.Text = "&Graph Wave File...";
 			this.menuGraphWav.Click += new System.EventHandler(this.menuGraphWav_Click);
+			// 
+			// menuCalibrate
+			// 
+			this.menuCalibrate.Index = 1;
+			this.menuCalibrate.Text = "&Calibrate...";
+			this.menuCalibrate.Click += new System.EventHandler(this.menuCalibrate_Click);
 			// 
 			// groupSubject
 			// 
@@ -723,6 +732,15 @@ namespace SelvaLix
 			g.Show();
 			g.Init();
 			g.Graph(buf);
+		}
+
+		private void menuCalibrate_Click(object sender, System.EventArgs e)
+		{
+			Chirp c = new Chirp();
+			c.mainmenu = this;
+			c.Show();
+			c.Init();
+			Hide();
 		}
 	}
 }

@@ -1,0 +1,87 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+namespace SelvaLix.Tests
+{
+    public class ChirpTests
+    {
+        /// <summary>Runs action; each file dialog it shows gets path as its file name and is answered
+        /// with its Save/Open button (Mono's dialog is a form of plain controls).</summary>
+        static void ChooseFile(string path, Action action)
+        {
+            var t = new Timer { Interval = 50 };
+            t.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms)
+                {
+                    if (!f.GetType().FullName.Contains("DialogForm"))
+                        continue;
+                    Button ok = null;
+                    foreach (Control c in f.Controls)
+                    {
+                        var name = c as ComboBox;
+                        if (name != null && name.DropDownStyle == ComboBoxStyle.DropDown)
+                            name.Text = path;
+                        if (c is Button && (c.Text == "Save" || c.Text == "Open"))
+                            ok = (Button)c;
+                    }
+                    ok.PerformClick();
+                    return;
+                }
+            };
+            t.Start();
+            try { action(); }
+            finally { t.Stop(); t.Dispose(); }
+        }
+
+        static void Call(Chirp chirp, string method, params object[] args)
+        {
+            typeof(Chirp).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chirp, args);
+        }
+
+        [Fact]
+        public void LoopbackChirpGivesFlatCalibrationThatSavesAndLoadsBackEqual()
+        {
+            var menu = new Form1();
+            var chirp = new Chirp();
+            chirp.mainmenu = menu;
+            chirp.Show();
+            chirp.Init();
+
+            Assert.Empty(Dialogs.Answer("OK", () => Call(chirp, "PlayChirp")));
+            ChirpCal left = menu.LeftCal, right = menu.RightCal;
+            Assert.True(left.Cal.Count > 10000);
+            Assert.Equal(left.Cal.Count, right.Response.Count);
+            foreach (ChirpCal cal in new[] { left, right })
+                foreach (double db in cal.Cal)
+                    Assert.InRange(db, -0.01, 0.01);
+            Assert.StartsWith("Chirp Calibration", menu.GetRCal());
+
+            string file = Path.Combine(Path.GetTempPath(), "selvalix-chirp-test.cal");
+            File.Delete(file);
+            ChooseFile(file, () => Call(chirp, "btnSaveCal_Click", null, EventArgs.Empty));
+            menu.LeftCal = menu.RightCal = null;
+            ChooseFile(file, () => Call(chirp, "btnLoadCal_Click", null, EventArgs.Empty));
+
+            Assert.Equal("Chirp Calibration: " + file, menu.GetLCal());
+            foreach (var pair in new[] { new[] { left, menu.LeftCal }, new[] { right, menu.RightCal } })
+            {
+                Assert.Equal(pair[0].Cal.Count, pair[1].Cal.Count);
+                Assert.Equal(pair[0].Response.Count, pair[1].Response.Count);
+                for (int i = 0; i < pair[0].Cal.Count; i++)
+                {
+                    Assert.Equal((double)pair[0].Cal[i], (double)pair[1].Cal[i], 1e-4);
+                    Assert.Equal((double)pair[0].Response[i], (double)pair[1].Response[i], 1e-4);
+                }
+            }
+            // a flat calibration puts Ref dB SPL at full scale
+            Assert.Equal((int)(menu.RightCal.MaxIntegerValue * Math.Pow(10, (60 - menu.RightCal.Ref) / 20)),
+                menu.GetV2(60, 1000, "right"));
+            chirp.Close();
+            menu.Close();
+        }
+    }
+}
