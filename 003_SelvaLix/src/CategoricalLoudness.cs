@@ -103,7 +103,7 @@ namespace SelvaLix
 				Closing += new System.ComponentModel.CancelEventHandler(CategoricalLoudness_Closing);
 
 				// Opening with append false empties this file at each start.
-				System.IO.StreamWriter sw = new StreamWriter( @"C:\curve.txt", false );
+				System.IO.StreamWriter sw = new StreamWriter( Path.Combine( Path.GetTempPath(), "curve.txt" ), false );
 				sw.Close();
 
 				colors[0] = Color.Blue;
@@ -452,6 +452,7 @@ namespace SelvaLix
 					}
 					else
 					{
+						cld.s = s.Copy();
 						FileInfo fi = new FileInfo( cld.s.strStimDirectory + "\\" + cld.s.strFile );
 						
 						// The ideal level for shaping is taken at 1000 Hz for both ears from the
@@ -870,6 +871,7 @@ namespace SelvaLix
 					output.WriteLine( "%ANCHORED TRIAL" );
 					output.WriteLine( "Stimulus: {0}", txtPrimary.Text );
 					string msg = string.Format( "Min: {0}, Max: {1}", CurrentStim.Min, CurrentStim.Max );
+					output.WriteLine( msg );
 					StartAnchoredTrials();
 					PresentStim();
 				}
@@ -957,9 +959,7 @@ namespace SelvaLix
 				{
 					rand = r.Next( 12345 );
 				}
-				// The key is the loop index rather than the random value, so midpoints come out in
-				// ascending level order.
-				RandomSet.Add( i, Round( f/2 ) );
+				RandomSet.Add( rand, Round( f/2 ) );
 			}
 			fCurrentLevel = (float)RandomSet.GetByIndex(0);
 			RandomSet.RemoveAt(0);
@@ -1155,13 +1155,13 @@ namespace SelvaLix
 			}
 			else if( CurrentStim.s.strType != "wave" )
 			{
+				v1 = mainmenu.GetV2( fCurrentLevel-mainmenu.def.PrimaryStims[ 0 ].attenuation, CurrentStim.s.nFreq, CurrentStim.s.strEar );
 				if( v1 > mainmenu.MaxAmplitude )
 				{
 					MessageBox.Show
 						( "Volume requested(" + v1 + ") to play is greator than Maximum allowed ( " + mainmenu.MaxAmplitude + " )" );
 					return 0;
 				}
-				v1 = mainmenu.GetV2( fCurrentLevel-mainmenu.def.PrimaryStims[ 0 ].attenuation, CurrentStim.s.nFreq, CurrentStim.s.strEar );
 			}
 
 			return v1;
@@ -1330,12 +1330,12 @@ namespace SelvaLix
 					{
 						ChirpCal calMax = mainmenu.LeftCal;
 						if( CurrentStim.s.strEar.ToLower() == "right" )
-							calMax = mainmenu.LeftCal;
+							calMax = mainmenu.RightCal;
 						// The level counts as a maximum once it reaches the calibration ceiling
 						// for this frequency or the configured maximum level. The rating given
 						// there becomes MaxLoudness.
-						if( (calMax == null && mainmenu.CalDb <= fCurrentLevel ) ||
-							(calMax != null && calMax.GetMax(CurrentStim.s.nFreq) < fCurrentLevel ) ||
+						if( (calMax == null && (float)mainmenu.CalDb <= fCurrentLevel ) ||
+							(calMax != null && (float)calMax.GetMax(CurrentStim.s.nFreq) <= fCurrentLevel ) ||
 							(mainmenu.def.nMaxLevel <= fCurrentLevel ) )
 						{
 							CurrentStim.MaxLoudness = GetLoudnessFromButton(x);
@@ -1373,8 +1373,8 @@ namespace SelvaLix
 								(calMax != null && calMax.GetMax(CurrentStim.s.nFreq) < fCurrentLevel ) )
 							{
 								fCurrentLevel = (float) mainmenu.CalDb;
-								if( mainmenu.cal != null )
-									fCurrentLevel = (float) mainmenu.cal.GetMax(CurrentStim.s.nFreq);
+								if( calMax != null )
+									fCurrentLevel = (float) calMax.GetMax(CurrentStim.s.nFreq);
 							}
 						}
 					}
