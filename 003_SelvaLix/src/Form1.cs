@@ -51,6 +51,7 @@ namespace SelvaLix
 		private System.Windows.Forms.TextBox txtCalDb;
 		private System.Windows.Forms.Label lblLCal;
 		private System.Windows.Forms.Label lblRCal;
+		private System.Windows.Forms.Button btnAudiogram;
 		private System.ComponentModel.IContainer components;
 
 		public Definitions def;
@@ -119,6 +120,7 @@ namespace SelvaLix
 			this.txtCalDb = new System.Windows.Forms.TextBox();
 			this.lblLCal = new System.Windows.Forms.Label();
 			this.lblRCal = new System.Windows.Forms.Label();
+			this.btnAudiogram = new System.Windows.Forms.Button();
 			this.groupSubject.SuspendLayout();
 			this.groupFiles.SuspendLayout();
 			this.groupCal.SuspendLayout();
@@ -399,6 +401,15 @@ namespace SelvaLix
 			this.lblRCal.Size = new System.Drawing.Size(440, 20);
 			this.lblRCal.Text = "Right: None";
 			// 
+			// btnAudiogram
+			// 
+			this.btnAudiogram.Location = new System.Drawing.Point(96, 360);
+			this.btnAudiogram.Name = "btnAudiogram";
+			this.btnAudiogram.Size = new System.Drawing.Size(75, 23);
+			this.btnAudiogram.TabIndex = 13;
+			this.btnAudiogram.Text = "Audiogram";
+			this.btnAudiogram.Click += new System.EventHandler(this.btnAudiogram_Click);
+			// 
 			// Form1
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
@@ -406,6 +417,7 @@ namespace SelvaLix
 			this.Controls.Add(this.groupSubject);
 			this.Controls.Add(this.groupFiles);
 			this.Controls.Add(this.groupCal);
+			this.Controls.Add(this.btnAudiogram);
 			this.Menu = this.mainMenu1;
 			this.Name = "Form1";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
@@ -708,6 +720,24 @@ namespace SelvaLix
 		{
 			if(!double.TryParse(txtCalDb.Text,NumberStyles.Float,CultureInfo.InvariantCulture,out CalDb))
 				CalDb=0;
+		}
+
+		/// <summary>
+		/// Runs the audiogram test with the definition re-read; the menu hides while it runs
+		/// (the test shows it again when it closes) unless the sound card could not be opened.
+		/// </summary>
+		private void btnAudiogram_Click(object sender, System.EventArgs e)
+		{
+			if(!ReadInitFile(null))
+				return;
+			StarAudio audio = new StarAudio(OptSingleScreen.Checked);
+			if(audio.run==null)
+				return;
+			audio.mainmenu = this;
+			audio.outfile = new FileInfo(txtResultFile.Text);
+			audio.strInitFile = def.strInitFile;
+			Hide();
+			audio.Init();
 		}
 
 		private void menuGraphWav_Click(object sender, System.EventArgs e)

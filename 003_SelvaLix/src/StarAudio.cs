@@ -176,6 +176,7 @@ namespace SelvaLix
 			ar.PrimaryReversals			= mainmenu.def.nChangeReversals;
 			ar.Mode						= mainmenu.def.nStopMode;
 			ar.NumOfReversals 			= mainmenu.def.nStopReversals;
+			nGameDelay					= mainmenu.def.nGameDelay;
 			// Init Timers
 			timer						= new System.Windows.Forms.Timer();
 			timer.Interval				= mainmenu.def.nTimer;
@@ -324,20 +325,6 @@ namespace SelvaLix
 		private void InitInterval()
 		{
 			// Create interval stuff
-			iwriter								= new StreamWriter(outfile.FullName + ".dat", false);
-			iwriter.WriteLine("HAL trial by trial");
-			iwriter.WriteLine(string.Empty);
-			iwriter.WriteLine("SUBJECT DATA");
-			iwriter.WriteLine(mainmenu.txtName.Text);
-			iwriter.WriteLine(mainmenu.txtBirth.Text);
-			iwriter.WriteLine(mainmenu.cmbGender.Text);
-			iwriter.WriteLine(mainmenu.txtGroup.Text);
-			iwriter.WriteLine(mainmenu.txtId.Text);
-			iwriter.WriteLine(strInitFile);
-			iwriter.WriteLine(DateTime.Now.ToShortDateString());
-			iwriter.WriteLine(DateTime.Now.ToShortTimeString());
-			iwriter.WriteLine(string.Empty);
-			iwriter.WriteLine("Actual,Desired,Correct");
 			bInterval							= true;
 			ITimerOn							= new System.Windows.Forms.Timer();
 			ITimerOn.Interval					= mainmenu.def.nIntervalLen;
@@ -377,12 +364,12 @@ namespace SelvaLix
 				}
 				catch (Exception) {}
 			}
+			// Results are written on close only when a test started and its summary has not
+			// yet been written.
+			if (!Summary)  
+				WriteResults();
 			if (output != null)
 			{
-				// Results are written on close only when a test started and its summary has not
-				// yet been written.
-				if (!Summary)  
-					WriteResults();
 				try
 				{
 					output.Close();
@@ -429,6 +416,7 @@ namespace SelvaLix
 			else
 			{
 				timer.Stop();
+				timerCatch.Stop();
 				Button b		= (Button)sender;
 				strButton		= (string)b.Tag;
 				// A press that lands while the tone is still playing is not scored at once; timer3
@@ -444,8 +432,9 @@ namespace SelvaLix
 					if (!bInterval)
 					{
                         // Outside ibolArscRunning, the first signal's status still decides whether
-                        // scoring can happen now or must wait for timer3.
-                        if (player.Signals[0].Status == WaveBuffer.WaveStatus.NOT_PLAYING)
+                        // scoring can happen now or must wait for timer3; a catch trial plays
+                        // nothing, so its press is scored at once.
+                        if (run.CatchTrial || player.Signals[0].Status == WaveBuffer.WaveStatus.Done)
 							CheckButton(strButton);
 						else
 							timer3.Start();
@@ -493,7 +482,7 @@ namespace SelvaLix
 				{
 					WriteRes("{0},{1},{2},{3},{4}", run.CurrentStim.nFreq, run.nCurrentLevel, strButton, run.CurrentStim.strDesiredResponse, "Correct");
 					a			= EvaluateResponse(true);
-					if (run.nStepSize == mainmenu.def.nInitialStep)
+					if (run.nStepSize == mainmenu.def.nInitialStep && run.nStepType == 1)
 					    run.nStepSize = mainmenu.def.nPrimaryStep;
 					nGameCorrect++;
 				}
@@ -502,23 +491,21 @@ namespace SelvaLix
 					WriteRes("{0},{1},{2},{3},{4}", run.CurrentStim.nFreq, run.nCurrentLevel, strButton, run.CurrentStim.strDesiredResponse, "Incorrect");
 					a			= EvaluateResponse(false);
 				}
-                if (ar.Responses.Count != run.Levels.Count)
-                    MessageBox.Show("number mismatch; break here");
-				if (a == Action.DONE)
+				if (a == Action.Complete)
 				{
 					Complete();
 					return;
 				}
-				else if (a == Action.SECONDARY_START || a == Action.SECONDARY_END)
+				else if (a == Action.NStepSizeChange || a == Action.PStepSizeChange)
 				{
 					run.CalcLevels.Clear();
 					nReversals = 0;
 					run.nStepType++;
 					run.nStepSize = mainmenu.def.nSecondaryStep;
 				}
-				if (a == Action.LEVEL_UP || a == Action.SECONDARY_END)
+				if (a == Action.PositiveReturn || a == Action.PStepSizeChange)
 					PositiveReturn();
-				else if (a == Action.LEVEL_DOWN || a == Action.SECONDARY_START)
+				else if (a == Action.NegativeReturn || a == Action.NStepSizeChange)
 					NegativeReturn();
 			}
 			res.ShowResponses(ar.Responses, run.Levels);
@@ -556,7 +543,7 @@ namespace SelvaLix
 			{
 				a			= EvaluateResponse(true);
 				WriteRes("{0},{1},{2},{3},{4}", run.CurrentStim.nFreq, run.nCurrentLevel, strButton, run.CurrentStim.strDesiredResponse, "Correct");
-				if (run.nStepSize == mainmenu.def.nInitialStep)
+				if (run.nStepSize == mainmenu.def.nInitialStep && run.nStepType == 1)
 					run.nStepSize = mainmenu.def.nPrimaryStep;
 				nGameCorrect++;
 			}
@@ -565,21 +552,21 @@ namespace SelvaLix
 				a			= EvaluateResponse(false);
 				WriteRes("{0},{1},{2},{3},{4}", run.CurrentStim.nFreq, run.nCurrentLevel, strButton, run.CurrentStim.strDesiredResponse, "Incorrect");
 			}
-			if (a == Action.DONE)
+			if (a == Action.Complete)
 			{
 				Complete();
 				return;
 			}
-			else if (a == Action.SECONDARY_START || a == Action.SECONDARY_END)
+			else if (a == Action.NStepSizeChange || a == Action.PStepSizeChange)
 			{
 				run.CalcLevels.Clear();
 				run.nStepType++;
 				nReversals = 0;
 				run.nStepSize = mainmenu.def.nSecondaryStep;
 			}
-			if (a == Action.LEVEL_UP || a == Action.SECONDARY_END)
+			if (a == Action.PositiveReturn || a == Action.PStepSizeChange)
 				PositiveReturn();
-			else if (a == Action.LEVEL_DOWN || a == Action.SECONDARY_START)
+			else if (a == Action.NegativeReturn || a == Action.NStepSizeChange)
 				NegativeReturn();
 			res.ShowResponses(ar.Responses, run.Levels);
 			res.ShowStdErr(ar.standardError);
@@ -649,7 +636,9 @@ namespace SelvaLix
 					// the automatic checking for masking.
 					if (CheckForMasking())
 					{
-						Masking();
+						Mode = MASKING;
+						run.CurrentStim = (Stim) listMasking[0];
+						StartMasking();
 						timer2.Start();
 					}
 					else
@@ -721,9 +710,7 @@ namespace SelvaLix
             if (run.nCurrentLevel <= -20)
 			{
                run.nCurrentLevel        = -15;
-				// Indexing Count - 3 needs at least three presented levels; fewer throws
-				// ArgumentOutOfRangeException.
-				if ((int)run.Levels[run.Levels.Count - 2] == -15 && (int)run.Levels[run.Levels.Count - 3] == -15)
+				if (run.Levels.Count >= 3 && (int)run.Levels[run.Levels.Count - 2] == -15 && (int)run.Levels[run.Levels.Count - 3] == -15)
 				{
                     for (int i = 0; i < run.CalcLevels.Count; i++)
                         run.CalcLevels[i] = -15;
@@ -744,7 +731,7 @@ namespace SelvaLix
 			{
 				run.nCurrentLevel		= nMaxLevel;
 				// If the last 2 trials are at the largest allowable, this is unstestable, else complete at max
-				if ((int)run.Levels[run.Levels.Count - 2] == nMaxLevel && (int)run.Levels[run.Levels.Count - 3] == nMaxLevel)
+				if (run.Levels.Count >= 3 && (int)run.Levels[run.Levels.Count - 2] == nMaxLevel && (int)run.Levels[run.Levels.Count - 3] == nMaxLevel)
 				{
                     for (int i = 0; i < run.CalcLevels.Count; i++)
 						run.CalcLevels[i] = nMaxLevel + 10;
@@ -795,9 +782,8 @@ namespace SelvaLix
 					fThreshold += (int)run.CalcLevels[run.CalcLevels.Count - 1 - c];
 				}
 				s.fThreshold					= fThreshold / run.CalcLevels.Count;
-                if (ar.Responses.Count != run.Levels.Count)
-                    MessageBox.Show("number mismatch; break here");
-				res.AddAudPoint(s, ar.standardError, nReversals);
+				if (!s.bSkipped)
+					res.AddAudPoint(s, ar.standardError, nReversals);
 				// Removing and reinserting at the same index keeps the stimulus in place in the
 				// run list.
 				int n						= run.Stims.IndexOf(s);
@@ -808,7 +794,7 @@ namespace SelvaLix
 				int i = 0;
 				// Waits up to five 100 ms sleeps on the UI thread for the tone to stop before the
 				// next stimulus replaces signal 0.
-				while (player.Signals[0].Status != WaveBuffer.WaveStatus.NOT_PLAYING && i < 5)
+				while (player.Signals[0].Status != WaveBuffer.WaveStatus.Done && i < 5)
 				{
 					System.Threading.Thread.Sleep(100);
 					i++;
@@ -847,11 +833,11 @@ namespace SelvaLix
 		private void SetMethod(int n)
 		{
 			if (n == 1)
-				ar.Method = ARMethod.FIFTY_PERCENT;
+				ar.Method = ARMethod.Fifty;
 			else if (n == 2)
-				ar.Method = ARMethod.SEVENTY_PERCENT;
+				ar.Method = ARMethod.Seventy;
 			else if (n == 3)
-				ar.Method = ARMethod.THIRTY_PERCENT;
+				ar.Method = ARMethod.Thirty;
 		}
 		private void GetThreshold()
 		{
@@ -861,7 +847,10 @@ namespace SelvaLix
 		private void PresentStim(int nLevel)
 		{
 			run.V2									= GetLevel(nLevel);
-			run.Levels.Add(nLevel);
+			if (run.Levels.Count > ar.Responses.Count)
+				run.Levels[run.Levels.Count - 1] = nLevel;
+			else
+				run.Levels.Add(nLevel);
 			run.nTrialCount++;
 			run.nCurrentLevel						= nLevel;
 			res.ShowCurrentLevel(run.CurrentStim, run.nCurrentLevel);
@@ -1015,6 +1004,7 @@ namespace SelvaLix
 				nCatchCount							= 0;
 				res.ShowCatchTrial();
 				run.CatchTrial						= true;
+				bButtons							= true;
 				timerCatch.Start();
 				return true;
 			}
@@ -1069,7 +1059,7 @@ namespace SelvaLix
 			if (res.IsActive())
 			{
 				timer3.Stop();
-				if (player.Signals[0].Status == WaveBuffer.WaveStatus.NOT_PLAYING)
+				if (player.Signals[0].Status == WaveBuffer.WaveStatus.Done)
 					CheckButton(strButton);
 				else
 					timer3.Start();
@@ -1091,9 +1081,23 @@ namespace SelvaLix
 		}
 		private void ITimerOn_Tick(object sender, EventArgs e)
 		{
+			ITimerOn.Stop();
+			foreach (Button b in mainmenu.def.Buttons)
+				b.BackColor						= this.BackColor;
+			this.Update();
+			run.nCurrentInterval++;
+			int nBtn							= 1;
+			if (mainmenu.def.bWaitForNextButton)
+				nBtn++;
+			if (run.nCurrentInterval < mainmenu.def.Buttons.Count - nBtn)
+				ITimerSpace.Start();
+			else
+				IntervalPlay();
 		}
 		private void ITimerSpace_Tick(object sender, EventArgs e)
 		{
+			ITimerSpace.Stop();
+			IntervalPlay();
 		}
 		#endregion
 
@@ -1165,7 +1169,7 @@ namespace SelvaLix
 					strArray			= s.Split(cDiv2, 6);
 					stim				= new Stim();
 					stim.strEar			= strArray[1].Trim();
-					strMethod			= strArray[3];
+					strMethod			= strArray[3].Trim();
 					if (strMethod == "70%")
 						stim.nMethod		= 2;
 					else if (strMethod == "30%")
@@ -1177,9 +1181,10 @@ namespace SelvaLix
 					s					= sr.ReadLine();
 					nResponse			= -1;
 					s					= sr.ReadLine();
-					// Response lines are read until one contains "Threshold"; each is "response
-					// level", with 1 meaning a correct response.
-					while (nResponse < 0)
+					// Response lines are read until one contains "Threshold" or "SKIPPED"; each is
+					// "response level", with 1 meaning a correct response.
+					stim.bSkipped		= s.IndexOf("SKIPPED") >= 0;
+					while (s.IndexOf("Threshold") < 0 && !stim.bSkipped)
 					{
 						strArray		= s.Split(cDiv1, 2);
 						nResponse		= int.Parse(strArray[0]);
@@ -1189,13 +1194,12 @@ namespace SelvaLix
 							stim.Responses.Add(false);
 						stim.Levels.Add(int.Parse(strArray[1]));
 						s				= sr.ReadLine();
-						nResponse		= s.IndexOf("Threshold");
+						stim.bSkipped	= s.IndexOf("SKIPPED") >= 0;
 					}
 					strArray			= s.Split(cDiv2, 2);
-					// int.Parse on the threshold text fails on decimals or on the empty text the
-					// "###" format writes for zero, which sends the whole append to the error
-					// path.
-					stim.fThreshold		= int.Parse(strArray[1]);
+					// The threshold is written as a whole number ("0" format), so int.Parse reads it.
+					if (!stim.bSkipped)
+						stim.fThreshold	= int.Parse(strArray[1]);
 					
 					s					= sr.ReadLine();
 					s					= sr.ReadLine().Trim();
@@ -1298,9 +1302,8 @@ namespace SelvaLix
 						strMethod			= " 70%";
 					else if (s.nMethod == 3)
 						strMethod			= " 30%";
-					// Method text "50%" has no leading space while " 70%" and " 30%" do, and
-					// ReadResultFile compares the split part without trimming, so the spacing must
-					// match how files are read back.
+					// Method text "50%" has no leading space while " 70%" and " 30%" do;
+					// ReadResultFile trims the split part before comparing.
 					strOutput				= string.Format("Ear: {0}\t Method: {1}\t Frequency: {2}", s.strEar, strMethod, s.nFreq);
 					output.WriteLine(strOutput);
 					output.WriteLine("Response\t Level");
@@ -1319,7 +1322,7 @@ namespace SelvaLix
 							if (n < s.Levels.Count)
 								strOutput		= string.Format("0\t {0}", s.Levels[n]);
 							else
-								strOutput		= "1\t ??";
+								strOutput		= "0\t ??";
 						}
 						output.WriteLine(strOutput);
 						n++;
@@ -1327,7 +1330,7 @@ namespace SelvaLix
 					if (s.bSkipped)
 						strOutput				= string.Format("SKIPPED!");
 					else
-						strOutput				= string.Format("Threshold = {0}", s.fThreshold.ToString("###"));
+						strOutput				= string.Format("Threshold = {0}", s.fThreshold.ToString("0"));
 					output.WriteLine(strOutput);
 					output.WriteLine(string.Empty);
 				}
@@ -1455,7 +1458,7 @@ namespace SelvaLix
 				run.nCurrentStim++;
 				ar.Clear();
 				int i						= 0;
-				while (player.Signals[0].Status != WaveBuffer.WaveStatus.NOT_PLAYING && i < 5)
+				while (player.Signals[0].Status != WaveBuffer.WaveStatus.Done && i < 5)
 				{
 					System.Threading.Thread.Sleep(100);
 					i++;
@@ -1464,6 +1467,10 @@ namespace SelvaLix
 					return false;
 				run.CurrentStim				= (Stim) listMasking[run.nCurrentStim];
 			}
+			return StartMasking();
+		}
+		private bool StartMasking()
+		{
 			ar.Clear();
 			run.Levels						= new System.Collections.ArrayList();
 			run.CalcLevels.Clear();

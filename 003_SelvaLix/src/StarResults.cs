@@ -551,7 +551,7 @@ namespace SelvaLix
             panel1.Size = new Size(listLeft.Location.X - 10,this.Height/2 - 20);
             audio = new AudiogramClass();
             audio.SetPanel(panel1);
-            audio.Type = GraphType.Blackboard;
+            audio.Type = GraphType.SPL;
             audio.BackgroundColor = Color.Black;
             audio.ForeColor = Color.Red;
             audio.SetSize(panel1.Size);

@@ -1,0 +1,129 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace SelvaLix.Tests
+{
+    public class StarAudioTests
+    {
+        static readonly string Dir = Path.Combine(Path.GetTempPath(), "selvalix-staraudio");
+
+        // Short tones, a short answer window and one primary reversal keep each track to a few trials.
+        static Form1 Menu(string name, int method, params string[] earFreqs)
+        {
+            Directory.CreateDirectory(Dir);
+            var lines = new[] { "Methods=" + method, "bRandom=False", "bCatchTrial=False", "nTimer=300", "nDelay=50", "nJitter=0",
+                "nInitialStep=20", "nPrimaryStep=10", "nSecondaryStep=5", "nChangeReversals=1", "nStopMode=1", "nStopReversals=2",
+                "nMaxLevel=90", "Feedback=none.png", "Buttons=Text:Heard|strCat:1|X:10|Y:10|Width:80|Height:40|FontSize:10|strPic:" }
+                .Concat(earFreqs.Select(ef => "PrimaryStims=strType:tone|nFreq:" + ef.Split(' ')[1] + "|nLength:100|nRise:10|nFall:10|nOrigin:40|strEar:"
+                    + ef.Split(' ')[0] + "|AmpType:Peak"));
+            string def = Path.Combine(Dir, name + ".def");
+            File.WriteAllLines(def, lines);
+            var menu = new Form1();
+            Assert.True(menu.ReadInitFile(def));
+            menu.txtResultFile.Text = Path.Combine(Dir, name + ".txt");
+            return menu;
+        }
+
+        static StarAudio Audio(Form1 menu)
+        {
+            var audio = new StarAudio(true) { mainmenu = menu, outfile = new FileInfo(menu.txtResultFile.Text), strInitFile = menu.def.strInitFile };
+            Assert.NotNull(audio.run);
+            return audio;
+        }
+
+        // A listener who hears every tone at or above threshold: presses the button, else lets the answer window run out.
+        static void Listen(StarAudio audio, int threshold, Func<bool> until)
+        {
+            var heard = (Button)audio.mainmenu.def.Buttons[0];
+            var clock = Stopwatch.StartNew();
+            while (true)
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < 60, "run stalled");
+                Application.DoEvents();
+                if (until())
+                    return;
+                if (audio.bButtons && audio.timer.Enabled && audio.run.nCurrentLevel >= threshold)
+                    heard.PerformClick();
+                Thread.Sleep(5);
+            }
+        }
+
+        static void CloseResults()
+        {
+            Application.OpenForms.OfType<StarResults>().ToList().ForEach(f => f.Close());
+            Application.DoEvents();
+        }
+
+        [Fact]
+        public void AudiogramRunGivesEachStimulusTheMeanOfItsFinalPhaseLevelsAndWritesThem()
+        {
+            Form1 menu = Menu("run", 1, "left 1000", "right 2000");
+            string result = menu.txtResultFile.Text;
+            File.Delete(result);
+            StarAudio audio = Audio(menu);
+            var shown = Dialogs.Answer("OK", () =>
+            {
+                audio.Init();
+                Listen(audio, 30, () => File.Exists(result));
+                Listen(audio, 30, () => !audio.timer2.Enabled && !audio.timer.Enabled);
+            });
+            Assert.Equal(new[] { "Ready?", "Done" }, shown);
+            // 40+ 30+ 20- (final phase, step 5) 25- 30+ 25- 30+: levels after the final-phase reversals are 25 and 30
+            Assert.All(audio.run.Stims.Cast<Stim>(), s => Assert.Equal(27.5f, s.fThreshold));
+            Assert.All(audio.run.Stims.Cast<Stim>(), s => Assert.Equal(new[] { 40, 30, 20, 25, 30, 25, 30 }, s.Levels.Cast<int>()));
+            string text = File.ReadAllText(result);
+            Assert.Equal(2, text.Split('\n').Count(l => l.Trim() == "Threshold = 28"));
+            Assert.Contains("left\t1000\t28\t1\n", text.Replace("\r", ""));
+            Assert.Contains("right\t2000\t28\t1\n", text.Replace("\r", ""));
+            CloseResults();
+            Assert.True(audio.IsDisposed);
+            menu.Dispose();
+        }
+
+        [Fact]
+        public void AppendReadsBackAFileWrittenOnEarlyCloseWithSkippedAndUntestedStimuli()
+        {
+            Form1 menu = Menu("append", 2, "left 1000", "right 1000", "left 2000");
+            string result = menu.txtResultFile.Text;
+            File.Delete(result);
+            StarAudio audio = Audio(menu);
+            Func<bool> pending = () => audio.bButtons && audio.timer.Enabled;
+            Dialogs.Answer("OK", () =>
+            {
+                audio.Init();
+                // the first stimulus runs to its threshold; the second is skipped after one answer
+                Listen(audio, 30, () => audio.run.nCurrentStim == 1 && audio.run.Levels.Count == 2 && pending());
+                audio.Skip();
+                Listen(audio, 30, () => audio.run.nCurrentStim == 2 && pending());
+                // closing early still writes the results
+                CloseResults();
+            });
+            Assert.True(File.Exists(result));
+            Stim[] first = audio.run.Stims.Cast<Stim>().ToArray();
+            Assert.Equal(27.5f, first[0].fThreshold);
+
+            Form1 again = Menu("append", 2, "left 1000", "right 1000", "left 2000");
+            again.chkAppend.Checked = true;
+            StarAudio audio2 = Audio(again);
+            var shown = Dialogs.Answer("Cancel", () => audio2.Init());
+            Assert.Equal(new[] { "Ready?" }, shown);
+            Stim[] read = audio2.run.PreviousStims.Cast<Stim>().ToArray();
+            Assert.Equal(new[] { "left 1000", "right 1000", "left 2000" }, read.Select(s => s.strEar + " " + s.nFreq));
+            Assert.All(read, s => Assert.Equal(2, s.nMethod));
+            Assert.Equal(new[] { 28f, 0f, 0f }, read.Select(s => s.fThreshold));
+            Assert.Equal(new[] { false, true, false }, read.Select(s => s.bSkipped));
+            Assert.Equal(first[0].Responses.Cast<bool>(), read[0].Responses.Cast<bool>());
+            Assert.Equal(first[0].Levels.Cast<int>(), read[0].Levels.Cast<int>());
+            Assert.Single(read[1].Responses);
+            Assert.Empty(read[2].Responses);
+            Assert.True(File.Exists(result + ".old"));
+            menu.Dispose();
+            again.Dispose();
+        }
+    }
+}
