@@ -705,15 +705,15 @@ namespace SelvaLix
 		{
 			run.nCurrentLevel			-= run.nStepSize;
             // Levels at or below -20 are pulled back to -15, the floor GetLevel also enforces; if
-            // the two previous presentations were already at -15, every level used for the
-            // threshold is set to -15 and the stimulus is completed.
+            // the two previous presentations were already at -15, the threshold is set to -15
+            // (also when no final-phase level was gathered yet) and the stimulus is completed.
             if (run.nCurrentLevel <= -20)
 			{
                run.nCurrentLevel        = -15;
 				if (run.Levels.Count >= 3 && (int)run.Levels[run.Levels.Count - 2] == -15 && (int)run.Levels[run.Levels.Count - 3] == -15)
 				{
-                    for (int i = 0; i < run.CalcLevels.Count; i++)
-                        run.CalcLevels[i] = -15;
+                    run.CalcLevels.Clear();
+                    run.CalcLevels.Add(-15);
 					// Complete here runs inside the current response handler, and the caller still
 					// goes on afterward with the state GetNextStim has set up.
 					Complete();
@@ -733,8 +733,8 @@ namespace SelvaLix
 				// If the last 2 trials are at the largest allowable, this is unstestable, else complete at max
 				if (run.Levels.Count >= 3 && (int)run.Levels[run.Levels.Count - 2] == nMaxLevel && (int)run.Levels[run.Levels.Count - 3] == nMaxLevel)
 				{
-                    for (int i = 0; i < run.CalcLevels.Count; i++)
-						run.CalcLevels[i] = nMaxLevel + 10;
+                    run.CalcLevels.Clear();
+					run.CalcLevels.Add(nMaxLevel + 10);
 				    Complete();
 				}
 			}

@@ -39,6 +39,11 @@ namespace SelvaLix.Tests
         // A listener who hears every tone at or above threshold: presses the button, else lets the answer window run out.
         static void Listen(StarAudio audio, int threshold, Func<bool> until)
         {
+            Listen(audio, s => threshold, until);
+        }
+
+        static void Listen(StarAudio audio, Func<Stim, int> threshold, Func<bool> until)
+        {
             var heard = (Button)audio.mainmenu.def.Buttons[0];
             var clock = Stopwatch.StartNew();
             while (true)
@@ -47,7 +52,7 @@ namespace SelvaLix.Tests
                 Application.DoEvents();
                 if (until())
                     return;
-                if (audio.bButtons && audio.timer.Enabled && audio.run.nCurrentLevel >= threshold)
+                if (audio.bButtons && audio.timer.Enabled && audio.run.nCurrentLevel >= threshold(audio.run.CurrentStim))
                     heard.PerformClick();
                 Thread.Sleep(5);
             }
@@ -60,26 +65,33 @@ namespace SelvaLix.Tests
         }
 
         [Fact]
-        public void AudiogramRunGivesEachStimulusTheMeanOfItsFinalPhaseLevelsAndWritesThem()
+        public void AudiogramRunGivesEachStimulusTheMeanOfItsFinalPhaseLevelsOrTheCeilingAndWritesThem()
         {
-            Form1 menu = Menu("run", 1, "left 1000", "right 2000");
+            Form1 menu = Menu("run", 1, "left 1000", "right 2000", "left 4000");
             string result = menu.txtResultFile.Text;
             File.Delete(result);
             StarAudio audio = Audio(menu);
             var shown = Dialogs.Answer("OK", () =>
             {
                 audio.Init();
-                Listen(audio, 30, () => File.Exists(result));
-                Listen(audio, 30, () => !audio.timer2.Enabled && !audio.timer.Enabled);
+                // 4000 Hz is not heard at any level
+                Func<Stim, int> threshold = s => s.nFreq == 4000 ? 1000 : 30;
+                Listen(audio, threshold, () => File.Exists(result));
+                Listen(audio, threshold, () => !audio.timer2.Enabled && !audio.timer.Enabled);
             });
             Assert.Equal(new[] { "Ready?", "Done" }, shown);
             // 40+ 30+ 20- (final phase, step 5) 25- 30+ 25- 30+: levels after the final-phase reversals are 25 and 30
-            Assert.All(audio.run.Stims.Cast<Stim>(), s => Assert.Equal(27.5f, s.fThreshold));
-            Assert.All(audio.run.Stims.Cast<Stim>(), s => Assert.Equal(new[] { 40, 30, 20, 25, 30, 25, 30 }, s.Levels.Cast<int>()));
+            Stim[] stims = audio.run.Stims.Cast<Stim>().ToArray();
+            Assert.All(stims.Take(2), s => Assert.Equal(27.5f, s.fThreshold));
+            Assert.All(stims.Take(2), s => Assert.Equal(new[] { 40, 30, 20, 25, 30, 25, 30 }, s.Levels.Cast<int>()));
+            // three presentations at the ceiling (nMaxLevel 90) end the track at the ceiling + 10
+            Assert.Equal(new[] { 40, 60, 80, 90, 90, 90 }, stims[2].Levels.Cast<int>());
+            Assert.Equal(100f, stims[2].fThreshold);
             string text = File.ReadAllText(result);
             Assert.Equal(2, text.Split('\n').Count(l => l.Trim() == "Threshold = 28"));
             Assert.Contains("left\t1000\t28\t1\n", text.Replace("\r", ""));
             Assert.Contains("right\t2000\t28\t1\n", text.Replace("\r", ""));
+            Assert.Contains("left\t4000\t100\t1\n", text.Replace("\r", ""));
             CloseResults();
             Assert.True(audio.IsDisposed);
             menu.Dispose();
