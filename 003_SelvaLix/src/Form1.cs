@@ -53,6 +53,7 @@ namespace SelvaLix
 		private System.Windows.Forms.Label lblLCal;
 		private System.Windows.Forms.Label lblRCal;
 		private System.Windows.Forms.Button btnStart;
+		private System.Windows.Forms.Button btnAudiogram;
 		private System.ComponentModel.IContainer components;
 
 		public Definitions def;
@@ -123,6 +124,7 @@ namespace SelvaLix
 			this.lblLCal = new System.Windows.Forms.Label();
 			this.lblRCal = new System.Windows.Forms.Label();
 			this.btnStart = new System.Windows.Forms.Button();
+			this.btnAudiogram = new System.Windows.Forms.Button();
 			this.groupSubject.SuspendLayout();
 			this.groupFiles.SuspendLayout();
 			this.groupCal.SuspendLayout();
@@ -418,6 +420,14 @@ namespace SelvaLix
 			this.btnStart.TabIndex = 12;
 			this.btnStart.Text = "Start";
 			this.btnStart.Click += new System.EventHandler(this.btnStart_Click);
+			// btnAudiogram
+			// 
+			this.btnAudiogram.Location = new System.Drawing.Point(96, 360);
+			this.btnAudiogram.Name = "btnAudiogram";
+			this.btnAudiogram.Size = new System.Drawing.Size(75, 23);
+			this.btnAudiogram.TabIndex = 13;
+			this.btnAudiogram.Text = "Audiogram";
+			this.btnAudiogram.Click += new System.EventHandler(this.btnAudiogram_Click);
 			// 
 			// Form1
 			// 
@@ -427,6 +437,7 @@ namespace SelvaLix
 			this.Controls.Add(this.groupFiles);
 			this.Controls.Add(this.groupCal);
 			this.Controls.Add(this.btnStart);
+			this.Controls.Add(this.btnAudiogram);
 			this.Menu = this.mainMenu1;
 			this.Name = "Form1";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
@@ -729,6 +740,24 @@ namespace SelvaLix
 		{
 			if(!double.TryParse(txtCalDb.Text,NumberStyles.Float,CultureInfo.InvariantCulture,out CalDb))
 				CalDb=0;
+		}
+
+		/// <summary>
+		/// Runs the audiogram test with the definition re-read; the menu hides while it runs
+		/// (the test shows it again when it closes) unless the sound card could not be opened.
+		/// </summary>
+		private void btnAudiogram_Click(object sender, System.EventArgs e)
+		{
+			if(!ReadInitFile(null))
+				return;
+			StarAudio audio = new StarAudio(OptSingleScreen.Checked);
+			if(audio.run==null)
+				return;
+			audio.mainmenu = this;
+			audio.outfile = new FileInfo(txtResultFile.Text);
+			audio.strInitFile = def.strInitFile;
+			Hide();
+			audio.Init();
 		}
 
 		private void menuGraphWav_Click(object sender, System.EventArgs e)
