@@ -51,6 +51,7 @@ namespace SelvaLix
 		private System.Windows.Forms.TextBox txtCalDb;
 		private System.Windows.Forms.Label lblLCal;
 		private System.Windows.Forms.Label lblRCal;
+		private System.Windows.Forms.Button btnStart;
 		private System.ComponentModel.IContainer components;
 
 		public Definitions def;
@@ -119,6 +120,7 @@ namespace SelvaLix
 			this.txtCalDb = new System.Windows.Forms.TextBox();
 			this.lblLCal = new System.Windows.Forms.Label();
 			this.lblRCal = new System.Windows.Forms.Label();
+			this.btnStart = new System.Windows.Forms.Button();
 			this.groupSubject.SuspendLayout();
 			this.groupFiles.SuspendLayout();
 			this.groupCal.SuspendLayout();
@@ -399,6 +401,15 @@ namespace SelvaLix
 			this.lblRCal.Size = new System.Drawing.Size(440, 20);
 			this.lblRCal.Text = "Right: None";
 			// 
+			// btnStart
+			// 
+			this.btnStart.Location = new System.Drawing.Point(8, 360);
+			this.btnStart.Name = "btnStart";
+			this.btnStart.Size = new System.Drawing.Size(75, 23);
+			this.btnStart.TabIndex = 3;
+			this.btnStart.Text = "Start";
+			this.btnStart.Click += new System.EventHandler(this.btnStart_Click);
+			// 
 			// Form1
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
@@ -406,6 +417,7 @@ namespace SelvaLix
 			this.Controls.Add(this.groupSubject);
 			this.Controls.Add(this.groupFiles);
 			this.Controls.Add(this.groupCal);
+			this.Controls.Add(this.btnStart);
 			this.Menu = this.mainMenu1;
 			this.Name = "Form1";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
@@ -708,6 +720,20 @@ namespace SelvaLix
 		{
 			if(!double.TryParse(txtCalDb.Text,NumberStyles.Float,CultureInfo.InvariantCulture,out CalDb))
 				CalDb=0;
+		}
+
+		/// <summary>
+		/// Runs the chosen test with the .def read afresh; the menu hides until it closes.
+		/// </summary>
+		private void btnStart_Click(object sender, System.EventArgs e)
+		{
+			if(!ReadInitFile(null))
+				return;
+			Star star = new Star(OptSingleScreen.Checked);
+			star.mainmenu = this;
+			star.outfile = new FileInfo(txtResultFile.Text);
+			Hide();
+			star.Init();
 		}
 
 		private void menuGraphWav_Click(object sender, System.EventArgs e)

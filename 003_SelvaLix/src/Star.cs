@@ -541,8 +541,8 @@ namespace SelvaLix
 			{
 				timer.Stop();
 			}
-			timer2.Stop();
-			timer3.Stop();
+			if(timer2!=null) timer2.Stop();
+			if(timer3!=null) timer3.Stop();
 			if(ITimerOn!=null) ITimerOn.Stop();
 			if(ITimerSpace!=null) ITimerSpace.Stop();
 
@@ -651,8 +651,6 @@ namespace SelvaLix
 			if(!InitStims())
 			{
 				Close();
-				game.Close();
-				mainmenu.Show();
 			}
 			else 
 			{
@@ -704,10 +702,10 @@ namespace SelvaLix
 
 		private bool InitStims()
 		{
+			Progress progress = new Progress();
 			try
 			{
 
-				Progress progress = new Progress();
 				progress.Init("Initializing Simuli",(mainmenu.def.PrimaryStims.Count + mainmenu.def.SecondaryStims.Count),0,0);
 				progress.Update();
 				progress.Show();
@@ -797,7 +795,7 @@ namespace SelvaLix
 								int v = mainmenu.GetV2((int)mainmenu.CalDb,1000,"both");
 								WaveBuffer buf;
 
-								if(temp2.AmpType!=AmplitudeType.Phon)
+								if(temp2.AmpType!=AmplificationTypes.Phon)
 									buf = SigPro.FreqShape(file,mainmenu.def.LAtten, mainmenu.def.LFreqs, mainmenu.def.RAtten, mainmenu.def.RFreqs,v);
 								else
 									buf = SigPro.FreqShape(file,mainmenu.def.LAtten, mainmenu.def.LFreqs, mainmenu.def.RAtten, mainmenu.def.RFreqs,0);
@@ -894,7 +892,7 @@ namespace SelvaLix
 								int v = mainmenu.GetV2((int)mainmenu.CalDb,1000,"both");
 								WaveBuffer buf;
 
-								if(temp2.AmpType!=AmplitudeType.Phon)
+								if(temp2.AmpType!=AmplificationTypes.Phon)
 									buf = SigPro.FreqShape(file,mainmenu.def.LAtten, mainmenu.def.LFreqs, mainmenu.def.RAtten, mainmenu.def.RFreqs,v);
 								else
 									buf = SigPro.FreqShape(file,mainmenu.def.LAtten, mainmenu.def.LFreqs, mainmenu.def.RAtten, mainmenu.def.RFreqs,0);
@@ -928,6 +926,7 @@ namespace SelvaLix
 			}
 			catch(Exception e)
 			{
+				progress.Close();
 				MessageBox.Show("Error in Stimulus Initialization.  Please check your .def file and .wav files" + e.Message,"Parse Error",MessageBoxButtons.OK,MessageBoxIcon.Stop);
 				return false;
 			}
@@ -1025,11 +1024,10 @@ namespace SelvaLix
 			}
 			else
 			{
-				// This is the full cross product: every primary index up to PrimaryStims.Count ×
-				// nReps is paired with every secondary, then the pairs are shuffled. For example,
-				// 4 stims × 2 reps × 3 secondaries gives 24 pairs. GetPrimaryStim consumes them
-				// from the front.
-				int nTotal = mainmenu.def.PrimaryStims.Count * mainmenu.def.nReps;
+				// This is the full cross product: every index into Primary.Stims is paired with
+				// every secondary, then the pairs are shuffled. For example, 4 stims × 2 reps × 3
+				// secondaries gives 24 pairs. GetPrimaryStim consumes them from the front.
+				int nTotal = Primary.Stims.Count;
 
 				int nSecCount = mainmenu.def.SecondaryStims.Count;
 
@@ -1226,7 +1224,7 @@ namespace SelvaLix
 		void InitStat()
 		{
 			ArrayList ALstats = new ArrayList();
-			ArrayList order = new ArrayList();
+			order = new ArrayList();
 			ArrayList List;
 
 			foreach(string str in mainmenu.def.listRes)
@@ -1285,9 +1283,10 @@ namespace SelvaLix
 			// MakeStat recurses over the listRes columns to build one Stat for each combination of
 			// column values. The innermost column creates the objects, and the outer columns then
 			// fill in their own still-empty field.
-			MakeStat(++nCol,(string)mainmenu.def.listRes[nCol-1],ALstats);
+			MakeStat(++nCol,(string)order[nCol-1],ALstats);
 
 		}
+		ArrayList order;
 
 		void InitInterval()
 		{
@@ -1355,7 +1354,7 @@ namespace SelvaLix
 
 				if(nCol<lists.Count)
 				{
-					MakeStat(nCol+1,(string)mainmenu.def.listRes[nCol+1],lists);
+					MakeStat(nCol+1,(string)order[nCol],lists);
 					
 					foreach(object o in listStats)
 					{
@@ -1592,7 +1591,7 @@ namespace SelvaLix
 			switch(str)
 			{
 				case "primarystim":
-					if(s.nFreq>0) return s.nFreq.ToString();
+					if(s.nFreq>0) return s.strType + " " + s.nFreq.ToString();
 					else return s.strFile.Trim();
 				case "ear":
 					return s.strEar.Trim();
@@ -1766,8 +1765,8 @@ namespace SelvaLix
 		bool GetSecondaryStim()
 		{
 			if(!bSecondary) return true;
-			// A secondary is fetched only once per trial. CheckButton clears this flag after each
-			// scored answer.
+			// A secondary is fetched only once per trial. CheckButton and CheckIntervalButton clear
+			// this flag after each scored answer.
 			if(bNewSecondary) return true;
 
 			if(player.Signals[1] !=null)player.Signals[1].Stop();
@@ -1953,9 +1952,8 @@ namespace SelvaLix
 			
 			if(IntervalList.Count<=1)
 			{
-				// The refill always excludes exactly one button, even when the wait-for-next
-				// button is on.
-				int nButtons = mainmenu.def.Buttons.Count-1;
+				// The refill excludes the same buttons as InitInterval.
+				int nButtons = mainmenu.def.Buttons.Count-(mainmenu.def.bWaitForNextButton?2:1);
 
 				int k=0;
 				int temp;
@@ -2111,7 +2109,7 @@ namespace SelvaLix
 			else player.Signals[0].SetLevel((int)Primary.V2);
 			player.Signals[0].Play();
 			player.Play();
-			Thread.Sleep(ITimerSpace.Interval);
+			Thread.Sleep(mainmenu.def.nIntervalSpace);
 		}
 
 		void IntervalPlay()
@@ -2295,7 +2293,7 @@ namespace SelvaLix
 			timer3.Stop();
 			// timer3 keeps restarting itself until the primary buffer reports Finished. Interval
 			// trials are scored elsewhere.
-			if(player.Signals[0].Status !=WaveLib.WaveBuffer.WaveStatus.Finished) timer3.Start();
+			if(player.Signals[0].Status !=WaveLib.WaveBuffer.WaveStatus.Done) timer3.Start();
 			else
 			{
 				if(!bInterval) CheckButton();
@@ -2368,7 +2366,7 @@ namespace SelvaLix
 					}
 					else if(bWaiting && strButton == "nextstim")
 					{
-						if(player.Signals[0].Status != WaveLib.WaveBuffer.WaveStatus.Finished)
+						if(player.Signals[0].Status != WaveLib.WaveBuffer.WaveStatus.Done)
 						{
 							bButtons = false;
 							timer3.Start();
@@ -2382,7 +2380,7 @@ namespace SelvaLix
 					}
 					else if(!bInterval)
 					{
-						if(player.Signals[0].Status !=WaveLib.WaveBuffer.WaveStatus.Finished) timer3.Start();
+						if(player.Signals[0].Status !=WaveLib.WaveBuffer.WaveStatus.Done) timer3.Start();
 						else CheckButton();
 					}
 					else
@@ -2455,15 +2453,15 @@ namespace SelvaLix
 						nR=1;
 						nCorrect++;
 						IncrementRight();
-						PositiveReturn();
 						iwriter.WriteLine("{0},{1},{2}",strButton,Primary.CurrentStim.strDesiredResponse,"Correct");
+						PositiveReturn();
 					}
 					else
 					{
 						nR = 0;
 						IncrementWrong();
-						NegativeReturn();
 						iwriter.WriteLine("{0},{1},{2}",strButton,Primary.CurrentStim.strDesiredResponse,"Incorrect");
+						NegativeReturn();
 					}
 				}
 				else
@@ -2474,7 +2472,7 @@ namespace SelvaLix
 					if(Primary.CurrentStim.strDesiredResponse.ToLower()== strButton)
 					{
 
-						a = PrimaryAR.AddResponse(true,Primary.nCurrentLevel);
+						a = PrimaryAR.AddResponse(true,mainmenu.def.nAdaptType==2 ? Secondary.nCurrentLevel : Primary.nCurrentLevel);
 						nCorrect+=1;
 						nR=1;
 						IncrementRight();
@@ -2482,11 +2480,11 @@ namespace SelvaLix
 					}
 					else
 					{
-						a = PrimaryAR.AddResponse(false,Primary.nCurrentLevel);
+						a = PrimaryAR.AddResponse(false,mainmenu.def.nAdaptType==2 ? Secondary.nCurrentLevel : Primary.nCurrentLevel);
 						
 						nR = 0;
 						IncrementWrong();
-						iwriter.WriteLine("{0},{1},{2}",strButton,Primary.CurrentStim.strDesiredResponse,"Inorrect");
+						iwriter.WriteLine("{0},{1},{2}",strButton,Primary.CurrentStim.strDesiredResponse,"Incorrect");
 					}
 
 					if(a==AdaptiveResponse.Action.Complete)
@@ -2500,15 +2498,15 @@ namespace SelvaLix
 					// When the AR reports a change, the track moves into its next step phase with
 					// the secondary step size, and the reversal levels gathered so far are
 					// discarded.
-					if(a==AdaptiveResponse.Action.ChangeStimAndPos || a==AdaptiveResponse.Action.ChangeStim)
+					if(a==AdaptiveResponse.Action.PStepSizeChange || a==AdaptiveResponse.Action.NStepSizeChange)
 					{
 						Primary.CalcLevels.Clear();
 						Primary.nStepType++;
 						Primary.nStepSize = mainmenu.def.nSecondaryStep;
 						nReversals = 0;
 					}
-					if(a==AdaptiveResponse.Action.Positive || a==AdaptiveResponse.Action.ChangeStimAndPos)PositiveReturn();
-					else if(a==AdaptiveResponse.Action.Negative || a==AdaptiveResponse.Action.ChangeStim)NegativeReturn();
+					if(a==AdaptiveResponse.Action.PositiveReturn || a==AdaptiveResponse.Action.PStepSizeChange)PositiveReturn();
+					else if(a==AdaptiveResponse.Action.NegativeReturn || a==AdaptiveResponse.Action.NStepSizeChange)NegativeReturn();
 					else if(a==AdaptiveResponse.Action.None)
 					{
 						Primary.strAction = "NONE";
@@ -2615,6 +2613,7 @@ namespace SelvaLix
 				nCount++;
 
 				IncrementCompleted();
+				bNewSecondary = false;
 				if(nAdaptType==0) // NON ADAPTIVE
 				{
 					if(Primary.CurrentStim.strDesiredResponse.ToLower()== strButton)
@@ -2622,15 +2621,15 @@ namespace SelvaLix
 						nR=1;
 						nCorrect++;
 						IncrementRight();
-						PositiveReturn();
 						iwriter.WriteLine("{0},{1},{2}",strButton,Primary.CurrentStim.strDesiredResponse,"Correct");
+						PositiveReturn();
 					}
 					else
 					{
 						nR = 0;
 						IncrementWrong();
-						NegativeReturn();
 						iwriter.WriteLine("{0},{1},{2}",strButton,Primary.CurrentStim.strDesiredResponse,"Incorrect");
+						NegativeReturn();
 
 					}
 				}
@@ -2642,7 +2641,7 @@ namespace SelvaLix
 					AdaptiveResponse.Action a;
 					if(Primary.CurrentStim.strDesiredResponse.ToLower()== strButton)
 					{
-						a = PrimaryAR.AddResponse(true,Primary.nCurrentLevel);
+						a = PrimaryAR.AddResponse(true,mainmenu.def.nAdaptType==2 ? Secondary.nCurrentLevel : Primary.nCurrentLevel);
 						nCorrect+=1;
 						nR=1;
 						IncrementRight();
@@ -2651,7 +2650,7 @@ namespace SelvaLix
 					}
 					else
 					{
-						a = PrimaryAR.AddResponse(false,Primary.nCurrentLevel);
+						a = PrimaryAR.AddResponse(false,mainmenu.def.nAdaptType==2 ? Secondary.nCurrentLevel : Primary.nCurrentLevel);
 						nR = 0;
 						IncrementWrong();
 						iwriter.WriteLine("{0},{1},{2}",strButton,Primary.CurrentStim.strDesiredResponse,"Incorrect");
@@ -2663,15 +2662,15 @@ namespace SelvaLix
 						return;
 					}
 
-					if(a==AdaptiveResponse.Action.ChangeStimAndPos || a==AdaptiveResponse.Action.ChangeStim)
+					if(a==AdaptiveResponse.Action.PStepSizeChange || a==AdaptiveResponse.Action.NStepSizeChange)
 					{
 						Primary.CalcLevels.Clear();
 						Primary.nStepType++;
 						Primary.nStepSize = mainmenu.def.nSecondaryStep;
 					}
 
-					if(a==AdaptiveResponse.Action.Positive || a==AdaptiveResponse.Action.ChangeStimAndPos)PositiveReturn();
-					else if(a==AdaptiveResponse.Action.Negative || a==AdaptiveResponse.Action.ChangeStim)NegativeReturn();
+					if(a==AdaptiveResponse.Action.PositiveReturn || a==AdaptiveResponse.Action.PStepSizeChange)PositiveReturn();
+					else if(a==AdaptiveResponse.Action.NegativeReturn || a==AdaptiveResponse.Action.NStepSizeChange)NegativeReturn();
 					else if(a==AdaptiveResponse.Action.None)
 					{
 						Primary.strAction = "NONE";
@@ -2775,6 +2774,7 @@ namespace SelvaLix
 							{
 								RandomizePrimary();
 							}
+							GetPrimaryStim();
 							timer2.Start();
 							return;
 						}
@@ -2849,7 +2849,7 @@ namespace SelvaLix
 				Primary.CurrentStim.Responses.Add(true);
 				if(!GetPrimaryStim())
 				{
-					if(mainmenu.def.strSecondaryOrder=="Random" && mainmenu.def.bRandom)
+					if(mainmenu.def.strSecondaryOrder=="random" && mainmenu.def.bRandom)
 						done=true;
 					else if(Secondary.nTotalStims>0)
 					{
@@ -2921,7 +2921,7 @@ namespace SelvaLix
 				Primary.CurrentStim.Responses.Add(false);
 				if(!GetPrimaryStim())
 				{
-					if(mainmenu.def.strSecondaryOrder=="Random" && mainmenu.def.bRandom)
+					if(mainmenu.def.strSecondaryOrder=="random" && mainmenu.def.bRandom)
 						done=true;
 					else if(Secondary.nTotalStims>0)
 					{
@@ -3217,6 +3217,7 @@ namespace SelvaLix
 				foreach(object o in mainmenu.def.listRes)
 				{
 					string str = (string)o;
+					if(str=="perf" || str=="freq") continue;
 					if(q==0)
 					{
 						t.Text = GetField(str);
@@ -3306,11 +3307,11 @@ namespace SelvaLix
 					}
 
 
-					if((string)mainmenu.def.listRes[0]=="perf")
+					if(mainmenu.def.listRes.Contains("perf"))
 					{
 						if(s.Freq != 0)
 						{
-							// If the first listRes entry is "perf", the column shows Correct /
+							// If listRes holds "perf", the column shows Correct /
 							// Freq × 100, for example 3 of 4 giving 75.0. Otherwise it shows Freq
 							// / Total × 100. A zero denominator shows "0".
 							double temp = ((double)(s.Correct)) / (double)s.Freq * 100;
@@ -3627,6 +3628,7 @@ namespace SelvaLix
 				ch = listView2.Columns[i];
 				str=str + ch.Text + ",";
 			}
+			output.WriteLine(str);
 			str = listView2.Items.Count.ToString();
 			output.WriteLine("{0} Items in list",str);
 			for(int i=0;i<listView2.Items.Count;i++)
@@ -3801,6 +3803,7 @@ namespace SelvaLix
 			timer3.Stop();
 			Primary.strAction = "S";
 			Primary.CurrentStim.bSkipped = true;
+			bNewSecondary = false;
 			WriteResult();
 			UpdateList2();
 			if(GetPrimaryStim()) timer2.Start();
@@ -3811,8 +3814,15 @@ namespace SelvaLix
 				{
 					if(mainmenu.def.nAdaptType==2)
 					{
-						EvaluateSecondary();
-						return;
+						if(!GetSecondaryStim()) bDone = true;
+						else
+						{
+							Primary.nCurrentStim = -1;
+							if(mainmenu.def.bRandom) RandomizePrimary();
+							GetPrimaryStim();
+							timer2.Start();
+							return;
+						}
 					}
 					else
 					{
@@ -3840,6 +3850,7 @@ namespace SelvaLix
 		private void btnPause_Click(object sender, System.EventArgs e)
 		{
 			sbStatus.Text = "Status: Paused";
+			bWasISI = timer2.Enabled;
 			timer.Stop();
 			timer2.Stop();
 			player.Stop();
@@ -3861,9 +3872,11 @@ namespace SelvaLix
 					GetPrimaryStim();
 					timer2.Start();
 				}
+				else if(bWasISI) timer2.Start();
 				else timer.Start();
 			}
 		}
+		bool bWasISI = false;
 
 		/// <summary>
 		/// For List View Sorting

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 namespace WaveLib {
 	// Works with file input only.
 
-	public enum AmplificationTypes { Peak, RMS, None = -1 };
+	public enum AmplificationTypes { Peak, RMS, Phon, None = -1 };
 
 	/// <summary>
 	/// Reads a wave file into 32-bit stereo integer samples held in ms. Each output frame is eight
