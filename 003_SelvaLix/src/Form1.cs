@@ -760,6 +760,26 @@ namespace SelvaLix
 			audio.Init();
 		}
 
+		/// <summary>
+		/// Runs the chosen test with the .def read afresh: categorical loudness when the .def
+		/// has bCL, else Star; the menu hides until it closes.
+		/// </summary>
+		private void btnStart_Click(object sender, System.EventArgs e)
+		{
+			if(!ReadInitFile(null))
+				return;
+			if(def.bCL)
+			{
+				StartCategoricalLoudness();
+				return;
+			}
+			Star star = new Star(OptSingleScreen.Checked);
+			star.mainmenu = this;
+			star.outfile = new FileInfo(txtResultFile.Text);
+			Hide();
+			star.Init();
+		}
+
 		private void menuGraphWav_Click(object sender, System.EventArgs e)
 		{
 			OpenFileDialog dlg = new OpenFileDialog();
@@ -782,14 +802,6 @@ namespace SelvaLix
 			c.Show();
 			c.Init();
 			Hide();
-		}
-
-		private void btnStart_Click(object sender, System.EventArgs e)
-		{
-			if(!ReadInitFile(null))
-				return;
-			if(def.bCL)
-				StartCategoricalLoudness();
 		}
 
 		/// <summary>
