@@ -33,6 +33,7 @@ namespace SelvaLix
 		private System.Windows.Forms.MenuItem menuOptions;
 		private System.Windows.Forms.MenuItem menuTools;
 		private System.Windows.Forms.MenuItem menuGraphWav;
+		private System.Windows.Forms.MenuItem menuEditDef;
 		private System.Windows.Forms.GroupBox groupSubject;
 		private System.Windows.Forms.Label lblName;
 		private System.Windows.Forms.Label lblBirth;
@@ -93,6 +94,7 @@ namespace SelvaLix
 			this.OptSingleScreen = new System.Windows.Forms.MenuItem();
 			this.menuTools = new System.Windows.Forms.MenuItem();
 			this.menuGraphWav = new System.Windows.Forms.MenuItem();
+			this.menuEditDef = new System.Windows.Forms.MenuItem();
 			this.groupSubject = new System.Windows.Forms.GroupBox();
 			this.lblName = new System.Windows.Forms.Label();
 			this.txtName = new System.Windows.Forms.TextBox();
@@ -168,7 +170,8 @@ namespace SelvaLix
 			// 
 			this.menuTools.Index = 2;
 			this.menuTools.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-																					  this.menuGraphWav});
+																					  this.menuGraphWav,
+																					  this.menuEditDef});
 			this.menuTools.Text = "&Tools";
 			// 
 			// menuGraphWav
@@ -176,6 +179,12 @@ namespace SelvaLix
 			this.menuGraphWav.Index = 0;
 			this.menuGraphWav.Text = "&Graph Wave File...";
 			this.menuGraphWav.Click += new System.EventHandler(this.menuGraphWav_Click);
+			// 
+			// menuEditDef
+			// 
+			this.menuEditDef.Index = 1;
+			this.menuEditDef.Text = "&Edit Definitions...";
+			this.menuEditDef.Click += new System.EventHandler(this.menuEditDef_Click);
 			// 
 			// groupSubject
 			// 
@@ -522,7 +531,7 @@ namespace SelvaLix
 			}
 		}
 
-		private static void SetField(object o, string name, string val)
+		public static void SetField(object o, string name, string val)
 		{
 			FieldInfo f=o.GetType().GetField(name);
 			if(f==null)
@@ -723,6 +732,14 @@ namespace SelvaLix
 			g.Show();
 			g.Init();
 			g.Graph(buf);
+		}
+
+		private void menuEditDef_Click(object sender, System.EventArgs e)
+		{
+			DefEditor ed = new DefEditor();
+			ed.mainmenu = this;
+			ed.ShowDialog(this);
+			ed.Dispose();
 		}
 	}
 }
