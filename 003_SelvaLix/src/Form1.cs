@@ -34,6 +34,7 @@ namespace SelvaLix
 		private System.Windows.Forms.MenuItem menuTools;
 		private System.Windows.Forms.MenuItem menuGraphWav;
 		private System.Windows.Forms.MenuItem menuCalibrate;
+		private System.Windows.Forms.MenuItem menuEditDef;
 		private System.Windows.Forms.GroupBox groupSubject;
 		private System.Windows.Forms.Label lblName;
 		private System.Windows.Forms.Label lblBirth;
@@ -97,6 +98,7 @@ namespace SelvaLix
 			this.menuTools = new System.Windows.Forms.MenuItem();
 			this.menuGraphWav = new System.Windows.Forms.MenuItem();
 			this.menuCalibrate = new System.Windows.Forms.MenuItem();
+			this.menuEditDef = new System.Windows.Forms.MenuItem();
 			this.groupSubject = new System.Windows.Forms.GroupBox();
 			this.lblName = new System.Windows.Forms.Label();
 			this.txtName = new System.Windows.Forms.TextBox();
@@ -175,6 +177,7 @@ namespace SelvaLix
 			this.menuTools.Index = 2;
 			this.menuTools.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																					  this.menuGraphWav,
+																					  this.menuEditDef,
 																					  this.menuCalibrate});
 			this.menuTools.Text = "&Tools";
 			// 
@@ -184,9 +187,15 @@ namespace SelvaLix
 			this.menuGraphWav.Text = "&Graph Wave File...";
 			this.menuGraphWav.Click += new System.EventHandler(this.menuGraphWav_Click);
 			// 
+			// menuEditDef
+			// 
+			this.menuEditDef.Index = 1;
+			this.menuEditDef.Text = "&Edit Definitions...";
+			this.menuEditDef.Click += new System.EventHandler(this.menuEditDef_Click);
+			// 
 			// menuCalibrate
 			// 
-			this.menuCalibrate.Index = 1;
+			this.menuCalibrate.Index = 2;
 			this.menuCalibrate.Text = "&Calibrate...";
 			this.menuCalibrate.Click += new System.EventHandler(this.menuCalibrate_Click);
 			// 
@@ -554,7 +563,7 @@ namespace SelvaLix
 			}
 		}
 
-		private static void SetField(object o, string name, string val)
+		public static void SetField(object o, string name, string val)
 		{
 			FieldInfo f=o.GetType().GetField(name);
 			if(f==null)
@@ -822,6 +831,14 @@ namespace SelvaLix
 		{
 			if(((Form)sender).Visible)
 				Hide();
+		}
+
+		private void menuEditDef_Click(object sender, System.EventArgs e)
+		{
+			DefEditor ed = new DefEditor();
+			ed.mainmenu = this;
+			ed.ShowDialog(this);
+			ed.Dispose();
 		}
 	}
 }
