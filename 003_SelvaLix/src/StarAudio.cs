@@ -883,6 +883,9 @@ namespace SelvaLix
 			run.CatchTrial							= false;
 			CheckReversals();
 			run.CurrentStim.strDesiredResponse		= "1";
+			// An answer is awaited from the tone's start; a press while it plays clears bButtons
+			// and is scored by timer3, so no answer timeout is started for it.
+			bButtons = true;
 			if (player.Signals[0] != null)
 			{
 				player.Signals[0].SetLevel((int)run.V2);
@@ -899,9 +902,9 @@ namespace SelvaLix
 					bCheck = false;
 				}
 			}
-			bButtons = true;
 			res.Update();
-			timer.Start();
+			if (bButtons)
+				timer.Start();
 		}
 		private void DoInterval()
 		{

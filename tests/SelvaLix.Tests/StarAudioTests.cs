@@ -98,6 +98,51 @@ namespace SelvaLix.Tests
         }
 
         [Fact]
+        public void APressWhileTheTonePlaysIsScoredOnceAndLeavesNoTimeoutForTheNextTone()
+        {
+            Form1 menu = Menu("during", 1, "left 1000");
+            // a 500 ms tone plays for about 600 ms; the answer window from one tone's end would run out in the next tone
+            ((Stim)menu.def.PrimaryStims[0]).nLength = 500;
+            menu.def.nDelay = 800;
+            menu.def.nTimer = 650;
+            string result = menu.txtResultFile.Text;
+            File.Delete(result);
+            StarAudio audio = Audio(menu);
+            var heard = (Button)menu.def.Buttons[0];
+            int playing = 0, pressed = 0;
+            var tone = new Stopwatch();
+            // the listener hears 30 dB and up and presses 300 ms into the tone: a timer ticking in the player's wait loop
+            var t = new System.Windows.Forms.Timer { Interval = 10 };
+            t.Tick += (s, e) =>
+            {
+                if (!audio.player.ibolArscRunning || audio.run.nTrialCount <= pressed || audio.run.nCurrentLevel < 30)
+                    return;
+                if (playing < audio.run.nTrialCount)
+                {
+                    playing = audio.run.nTrialCount;
+                    tone.Restart();
+                }
+                else if (tone.ElapsedMilliseconds >= 300)
+                {
+                    pressed = playing;
+                    heard.PerformClick();
+                }
+            };
+            Dialogs.Answer("OK", () =>
+            {
+                t.Start();
+                audio.Init();
+                Listen(audio, 1000, () => File.Exists(result));
+                t.Dispose();
+            });
+            // the track of a listener who presses after the tone (the first test)
+            Assert.Equal(new[] { 40, 30, 20, 25, 30, 25, 30 }, ((Stim)audio.run.Stims[0]).Levels.Cast<int>());
+            Assert.DoesNotMatch(@"1000,(30|40),abcdef", File.ReadAllText(Path.ChangeExtension(result, ".dat")));
+            CloseResults();
+            menu.Dispose();
+        }
+
+        [Fact]
         public void AppendReadsBackAFileWrittenOnEarlyCloseWithSkippedAndUntestedStimuli()
         {
             Form1 menu = Menu("append", 2, "left 1000", "right 1000", "left 2000");
