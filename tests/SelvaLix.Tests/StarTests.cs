@@ -154,6 +154,26 @@ namespace SelvaLix.Tests
         }
 
         [Fact]
+        public void APressDuringACatchTrialBeforeAnyToneHasPlayedIsAFalsePositive()
+        {
+            // every trial may be a catch trial (never two in a row), so the first one is
+            Form1 menu = Menu("catch", "nAdaptType=0", "bRandom=False", "bCatchTrial=True", "nCatchFreq=100",
+                "nCatchLength=60000", "listRes=primarystim", "PrimaryStims=" + Tone(500, "a"), Btn("a", 0));
+            Star star = null;
+            List<string> boxes = Dialogs.Answer("OK", () =>
+            {
+                star = Start(menu);
+                WaitUntil(() => star.timerCatch.Enabled);
+                Click(menu, "a");
+                Answer(menu, star, "a");
+            });
+            Assert.Equal(new[] { "Ready?", "Done" }, boxes);
+            string result = Finish(menu, star)[0];
+            Assert.Contains("Catches: 0", result);
+            Assert.Contains("False Positives: 1", result);
+        }
+
+        [Fact]
         public void TwoWayRandomPairingPresentsEachPairOnceThenEnds()
         {
             // each primary paired with one secondary (bRandom): two pairs, two trials
