@@ -922,8 +922,12 @@ namespace SelvaLix
 				else if(val.Length>0)
 					Form1.SetField(s,field,val);
 			}
+			// tones, pulses and noises are made at their peak (Form1.CreateStim)
 			if(s.strType!="wave")
+			{
+				s.AmpType = AmplificationTypes.Peak;
 				return;
+			}
 			// the runs take a stim with a frequency for a tone
 			s.nFreq = 0;
 			string dir = primary ? strPSDir : strSSDir;

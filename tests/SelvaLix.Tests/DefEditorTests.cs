@@ -157,10 +157,10 @@ namespace SelvaLix.Tests
             var wave = new Stim { strType = "wave", strFile = "ba.wav", strInfo = "cons", strDesiredResponse = "3", nOrigin = 55,
                 strEar = "right", AmpType = AmplificationTypes.RMS, attenuation = 6.5f, strStimDirectory = "" };
             var pulse = new Stim { strType = "pulse", nFreq = 1000, nLength = 500, nRise = 20, nFall = 30, nInterval = 50, nOrigin = 60,
-                strEar = "left", strDesiredResponse = "2", strInfo = "hi", strStimDirectory = "" };
+                strEar = "left", strDesiredResponse = "2", strInfo = "hi", strStimDirectory = "", AmpType = AmplificationTypes.Peak };
             SameStims(new[] { wave, pulse }, d.PrimaryStims);
             var nbn = new Stim { strType = "nbn", nFreq = 2000, nLength = 300, nRise = 10, nFall = 10, nOctave = 3, nOrigin = 45,
-                strEar = "both", strStimDirectory = "" };
+                strEar = "both", strStimDirectory = "", AmpType = AmplificationTypes.Peak };
             SameStims(new[] { nbn }, d.SecondaryStims);
 
             Assert.Equal(2, d.Buttons.Count);
