@@ -1184,8 +1184,7 @@ namespace SelvaLix
 				return;
 			}
 
-			// i is never incremented, so every primary stim writes to Primary1.wav and every
-			// secondary stim to Secondary1.wav.
+			// Each list's complex stims are numbered from 1: Primary1.wav, Primary2.wav, ...
 			int i = 1;
 			foreach (Stim s in mainmenu.def.PrimaryStims)
 			{
@@ -1204,9 +1203,10 @@ namespace SelvaLix
 					b.buffer.SetLevel(gain);
 				}
 				cs.Mix();
-				FileInfo fi = new FileInfo(Path.Combine(Path.GetTempPath(), "Primary" + i + ".wav"));
+				FileInfo fi = new FileInfo(Path.Combine(Path.GetTempPath(), "Primary" + i++ + ".wav"));
 				cs.buffer.WriteStereoWave(fi);
 			}
+			i = 1;
 			foreach (Stim s in mainmenu.def.SecondaryStims)
 			{
 				Stim st = (Stim) s;
@@ -1222,7 +1222,7 @@ namespace SelvaLix
 					b.buffer.SetLevel(gain);
 				}
 				cs.Mix();
-				FileInfo fi = new FileInfo(Path.Combine(Path.GetTempPath(), "Secondary" + i + ".wav"));
+				FileInfo fi = new FileInfo(Path.Combine(Path.GetTempPath(), "Secondary" + i++ + ".wav"));
 				cs.buffer.WriteStereoWave(fi);
 			}
 		}

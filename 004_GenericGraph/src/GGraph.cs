@@ -217,7 +217,7 @@ namespace GenericGraph
                     if (!negative)
                         newy = (int)(panel.Height - 20 - maxPixPerX * x);
                     else
-                        newy = (int)((panel.Height - 20) / 2 - maxPixPerX * x);
+                        newy = (int)(ypos + drawheight / 2 - maxPixPerX * x);
 
                     if (oldx > 0)
                     {

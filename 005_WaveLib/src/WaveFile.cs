@@ -229,7 +229,7 @@ namespace WaveLib {
 					s1 = m_rdr.ReadInt16();
 					l = ConvertTo32(s1);
 					s2 = m_rdr.ReadInt16();
-					r = ConvertTo24(s2);
+					r = ConvertTo32(s2);
 
 					// Write each of the 44,100 sample a second.
 					for(int j=0; j < (44100/m_wfmt.nSamplesPerSec); j++)

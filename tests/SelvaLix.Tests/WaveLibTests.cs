@@ -61,6 +61,28 @@ namespace SelvaLix.Tests
             Assert.Equal(Channel(got, 0), Channel(got, 1));
         }
 
+        [Fact]
+        public void A16BitStereoWaveReadsBothChannelsAtTheSameScale()
+        {
+            var file = new FileInfo(Path.Combine(dir, "16bit.wav"));
+            short[] samples = { 16384, -8192, 32767, 0 };
+            using (var w = new BinaryWriter(File.Create(file.FullName)))
+            {
+                w.Write(System.Text.Encoding.ASCII.GetBytes("RIFF"));
+                w.Write(36 + samples.Length * 4);
+                w.Write(System.Text.Encoding.ASCII.GetBytes("WAVEfmt "));
+                w.Write(16); w.Write((short)1); w.Write((short)2); w.Write(44100); w.Write(44100 * 4); w.Write((short)4); w.Write((short)16);
+                w.Write(System.Text.Encoding.ASCII.GetBytes("data"));
+                w.Write(samples.Length * 4);
+                foreach (short s in samples) { w.Write(s); w.Write(s); }
+            }
+            var back = new WaveBuffer();
+            Assert.True(back.WaveFile(file, 0, WaveBuffer.Ears.Both, false, AmplificationTypes.None));
+            int[] got = Ints(back.ms);
+            Assert.Equal(8388607, Channel(got, 0).Max());
+            Assert.Equal(Channel(got, 0), Channel(got, 1));
+        }
+
         [Theory]
         [InlineData("RIFX")]
         [InlineData("short")]
