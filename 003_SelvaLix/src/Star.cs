@@ -719,7 +719,7 @@ namespace SelvaLix
 			
 					if(temp2.nFreq>0)
 					{
-						temp2.buffer.Tone(mainmenu.MaxAmplitude,temp2.nFreq,temp2.nPhase,temp2.nLength,temp2.nRise,temp2.nFall,temp2.strEar,temp2.bLoop);
+						temp2.buffer.Tone(WaveBuffer.MaxAmplitude,temp2.nFreq,temp2.nPhase,temp2.nLength,temp2.nRise,temp2.nFall,temp2.strEar,temp2.bLoop);
 					}
 					else
 					{

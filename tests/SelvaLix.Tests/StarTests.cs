@@ -174,6 +174,23 @@ namespace SelvaLix.Tests
         }
 
         [Fact]
+        public void AToneMaskerPlaysAtTheAmplitudeOfItsThreshold()
+        {
+            Form1 menu = Menu("masker", "nAdaptType=0", "listRes=primarystim", "PrimaryStims=" + Tone(500, "a"), Btn("a", 0),
+                "Masker=strType:tone|nFreq:250|nLength:1000|nRise:20|nFall:50|fThreshold:50|strEar:both|AmpType:Peak");
+            Star star = null;
+            Dialogs.Answer("OK", () =>
+            {
+                star = Start(menu);
+                Answer(menu, star, "a");
+            });
+            byte[] bytes = menu.def.Masker.buffer.ms.ToArray();
+            int peak = Enumerable.Range(0, bytes.Length / 4).Max(i => Math.Abs(BitConverter.ToInt32(bytes, i * 4)));
+            Assert.InRange(peak, 0.99 * menu.MaxAmplitude * Math.Pow(10, (50 - menu.CalDb) / 20), menu.MaxAmplitude * Math.Pow(10, (50 - menu.CalDb) / 20));
+            Finish(menu, star);
+        }
+
+        [Fact]
         public void TwoWayRandomPairingPresentsEachPairOnceThenEnds()
         {
             // each primary paired with one secondary (bRandom): two pairs, two trials
