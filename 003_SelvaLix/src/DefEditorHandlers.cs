@@ -922,10 +922,10 @@ namespace SelvaLix
 				else if(val.Length>0)
 					Form1.SetField(s,field,val);
 			}
-			// tones, pulses and noises are made at their peak (Form1.CreateStim)
+			// tones and pulses are made at their peak, noises at their RMS (WaveBuffer's generators)
 			if(s.strType!="wave")
 			{
-				s.AmpType = AmplificationTypes.Peak;
+				s.AmpType = s.strType=="nbn" || s.strType=="pnbn" ? AmplificationTypes.RMS : AmplificationTypes.Peak;
 				return;
 			}
 			// the runs take a stim with a frequency for a tone

@@ -160,7 +160,7 @@ namespace SelvaLix.Tests
                 strEar = "left", strDesiredResponse = "2", strInfo = "hi", strStimDirectory = "", AmpType = AmplificationTypes.Peak };
             SameStims(new[] { wave, pulse }, d.PrimaryStims);
             var nbn = new Stim { strType = "nbn", nFreq = 2000, nLength = 300, nRise = 10, nFall = 10, nOctave = 3, nOrigin = 45,
-                strEar = "both", strStimDirectory = "", AmpType = AmplificationTypes.Peak };
+                strEar = "both", strStimDirectory = "", AmpType = AmplificationTypes.RMS };
             SameStims(new[] { nbn }, d.SecondaryStims);
 
             Assert.Equal(2, d.Buttons.Count);
