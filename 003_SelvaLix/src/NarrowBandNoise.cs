@@ -34,7 +34,8 @@ namespace SelvaLix
 				MemoryStream ms=null;
 				SigPro.GenerateFilteredNoise(out ms, 1000,"bandpass",hlow,
 					hhigh,20,20);
-				buf.ManualBuffer(ref ms);
+				buf.SetMS(ms,strEar);
+				buf.AmplificationType = AmplificationTypes.RMS;
 			}
 			catch(Exception)
 			{

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using WaveLib;
 using Xunit;
 
 namespace SelvaLix.Tests
@@ -138,6 +139,39 @@ namespace SelvaLix.Tests
             // the track of a listener who presses after the tone (the first test)
             Assert.Equal(new[] { 40, 30, 20, 25, 30, 25, 30 }, ((Stim)audio.run.Stims[0]).Levels.Cast<int>());
             Assert.DoesNotMatch(@"1000,(30|40),abcdef", File.ReadAllText(Path.ChangeExtension(result, ".dat")));
+            CloseResults();
+            menu.Dispose();
+        }
+
+        [Fact]
+        public void TheMaskedRetestPlaysItsNoiseInTheOtherEarAtTenBelowTheThreshold()
+        {
+            Form1 menu = Menu("masked", 1, "left 1000", "right 1000");
+            string result = menu.txtResultFile.Text;
+            File.Delete(result);
+            StarAudio audio = Audio(menu);
+            WaveBuffer noise = null;
+            float threshold = 0;
+            Dialogs.Answer("OK", () =>
+            {
+                audio.Init();
+                // the right ear hears nothing, so the left ear is retested under masking
+                Listen(audio, s => s.strEar == "left" ? 50 : 1000, () =>
+                {
+                    if (noise == null && audio.player.Signals[1] != null)
+                    {
+                        noise = audio.player.Signals[1];
+                        threshold = audio.run.CurrentStim.fThreshold;
+                    }
+                    return File.Exists(result);
+                });
+            });
+            Assert.Contains("left,1,1000,MASKED", File.ReadAllText(result));
+            byte[] bytes = noise.ms.ToArray();
+            Assert.Equal(0, Enumerable.Range(0, bytes.Length / 8).Max(i => Math.Abs(BitConverter.ToInt32(bytes, i * 8))));
+            double[] right = Enumerable.Range(0, bytes.Length / 8).Select(i => (double)BitConverter.ToInt32(bytes, i * 8 + 4)).Where(v => v != 0).ToArray();
+            double level = menu.MaxAmplitude * Math.Pow(10, ((int)threshold - 10 - menu.CalDb) / 20);
+            Assert.InRange(Math.Sqrt(right.Average(v => v * v)), 0.99 * level, 1.01 * level);
             CloseResults();
             menu.Dispose();
         }
