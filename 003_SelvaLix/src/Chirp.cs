@@ -556,6 +556,7 @@ namespace SelvaLix
 
 		private void btnSaveCal_Click(object sender, System.EventArgs e)
 		{
+			StreamWriter s = null;
 			try
 			{
 				SaveFileDialog SaveCalDlg = new SaveFileDialog();
@@ -566,8 +567,8 @@ namespace SelvaLix
 				{
 					// This writes the layout that btnLoadCal_Click reads back: five parameter
 					// lines, then four headed sections. The file is overwritten, not appended.
-					// Both LeftCal and RightCal must be non-null here.
-					StreamWriter s = new StreamWriter(SaveCalDlg.FileName, false);
+					// With no LeftCal or RightCal yet, the error is shown.
+					s = new StreamWriter(SaveCalDlg.FileName, false);
 					s.WriteLine(cprms.Level.Text);
 					s.WriteLine(cprms.Mic.Text);
 					s.WriteLine(cprms.MaxInt.Text);
@@ -605,14 +606,20 @@ namespace SelvaLix
 									
 				}
 			}
-			catch (IOException exception)
+			catch (Exception exception)
 			{
 				MessageBox.Show(exception.Message);
+			}
+			finally
+			{
+				if (s != null)
+					s.Close();
 			}
 		}
 
 		private void btnLoadCal_Click(object sender, System.EventArgs e)
 		{
+			StreamReader s = null;
 			try
 			{
 				OpenFileDialog FileDlg = new OpenFileDialog();
@@ -621,7 +628,7 @@ namespace SelvaLix
 				FileDlg.Multiselect = false;
 				if (FileDlg.ShowDialog() == DialogResult.OK)
 				{
-					StreamReader s = new StreamReader(FileDlg.FileName);
+					s = new StreamReader(FileDlg.FileName);
 					ClearGraphs();
 
 					string line = s.ReadLine();
@@ -661,8 +668,7 @@ namespace SelvaLix
 					// the running total, not from the start of each section.
 					int j = 0;
 					// A missing header makes ReadLine return null here, and double.Parse(null)
-					// then throws. That exception is not an IOException, so the catch below does
-					// not handle it.
+					// then throws; the catch below shows the error.
 					while (line != "LEFT CHANNEL")
 					{
 						double y = double.Parse(line);
@@ -711,9 +717,14 @@ namespace SelvaLix
 				}
 
 			}
-			catch (IOException exception)
+			catch (Exception exception)
 			{
 				MessageBox.Show(exception.Message);
+			}
+			finally
+			{
+				if (s != null)
+					s.Close();
 			}
 		}
 
@@ -972,10 +983,10 @@ namespace SelvaLix
 						sumR += x[j].ReadInt32();
 					}
 				}
-				// The seven-block sum is divided by 8, so the output is 7/8 of the mean. For
-				// example, seven copies of 800 sum to 5600 and write as 700.
-				out1.Write(sumL/8);
-				out1.Write(sumR/8);
+				// The seven-block sum is divided by 7, the mean. For example, seven copies of 800
+				// sum to 5600 and write as 800.
+				out1.Write(sumL/7);
+				out1.Write(sumR/7);
 			}
 
 			WaveBuffer ret = new WaveBuffer();
@@ -996,7 +1007,7 @@ namespace SelvaLix
 				return;
 
 			dLevel = double.Parse(cprms.Level.Text);
-			nMic = int.Parse(cprms.Text);
+			nMic = int.Parse(cprms.Mic.Text);
 			nMaxInt = int.Parse(cprms.MaxInt.Text);
 			dMaxOut = double.Parse(cprms.MaxOut.Text);
 			dMaxIn = double.Parse(cprms.MaxIn.Text);

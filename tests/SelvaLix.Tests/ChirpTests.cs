@@ -42,6 +42,21 @@ namespace SelvaLix.Tests
             typeof(Chirp).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chirp, args);
         }
 
+        static object Field(Chirp chirp, string name)
+        {
+            return typeof(Chirp).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chirp);
+        }
+
+        /// <summary>The largest absolute sample of one channel (0 left, 1 right) of a buffer's stereo ints.</summary>
+        static int Peak(WaveLib.WaveBuffer buffer, int channel)
+        {
+            byte[] b = buffer.ms.ToArray();
+            int peak = 0;
+            for (int i = channel * 4; i + 4 <= b.Length; i += 8)
+                peak = Math.Max(peak, Math.Abs(BitConverter.ToInt32(b, i)));
+            return peak;
+        }
+
         [Fact]
         public void LoopbackChirpGivesFlatCalibrationThatSavesAndLoadsBackEqual()
         {
@@ -59,6 +74,8 @@ namespace SelvaLix.Tests
                 foreach (double db in cal.Cal)
                     Assert.InRange(db, -0.01, 0.01);
             Assert.StartsWith("Chirp Calibration", menu.GetRCal());
+            // the source is the mean of the chirp's identical sweeps: one sweep at the level played
+            Assert.Equal(Peak((WaveLib.WaveBuffer)Field(chirp, "chirp"), 1) >> 8, Peak((WaveLib.WaveBuffer)Field(chirp, "b2"), 0));
 
             string file = Path.Combine(Path.GetTempPath(), "selvalix-chirp-test.cal");
             File.Delete(file);
@@ -80,6 +97,25 @@ namespace SelvaLix.Tests
             // a flat calibration puts Ref dB SPL at full scale
             Assert.Equal((int)(menu.RightCal.MaxIntegerValue * Math.Pow(10, (60 - menu.RightCal.Ref) / 20)),
                 menu.GetV2(60, 1000, "right"));
+            chirp.Close();
+            menu.Close();
+        }
+
+        [Fact]
+        public void SaveWithNoCalibrationAndLoadOfABrokenFileShowTheirError()
+        {
+            var menu = new Form1();
+            var chirp = new Chirp();
+            chirp.mainmenu = menu;
+            chirp.Show();
+            chirp.Init();
+            menu.LeftCal = menu.RightCal = null;
+            string file = Path.Combine(Path.GetTempPath(), "selvalix-chirp-broken.cal");
+            Assert.Single(Dialogs.Answer("OK", () => ChooseFile(file, () => Call(chirp, "btnSaveCal_Click", null, EventArgs.Empty))));
+
+            File.WriteAllLines(file, new[] { "2", "1", "24", "4.875", "10.2", "LEFT RESPONSE", "loud" });
+            Assert.Single(Dialogs.Answer("OK", () => ChooseFile(file, () => Call(chirp, "btnLoadCal_Click", null, EventArgs.Empty))));
+            Assert.Null(menu.LeftCal);
             chirp.Close();
             menu.Close();
         }
