@@ -18,6 +18,8 @@ namespace Audiogram
 		private Rectangle destination = new Rectangle();
 		private Font font;
 		private Font font2;
+		// The GDI font made from font for one Draw.
+		private IntPtr hf;
 		public Color BackgroundColor;
 		public Color ForeColor;
 		private Size size;
@@ -31,6 +33,17 @@ namespace Audiogram
 			BackgroundColor = Color.Black;
 			ForeColor = Color.Red;
 			listPts = new ArrayList();
+		}
+
+		// On Windows, Font.ToHfont makes a GDI font that only DeleteObject frees; elsewhere the
+		// handle is the Font's own, and gdi32 has no DeleteObject.
+		[System.Runtime.InteropServices.DllImport("gdi32.dll")]
+		private static extern bool DeleteObject(IntPtr hObject);
+
+		private static void FreeHfont(IntPtr h)
+		{
+			if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+				DeleteObject(h);
 		}
 
 		public void SetPanel(Panel panelDraw)
@@ -66,6 +79,11 @@ namespace Audiogram
 			{
 				primary.Dispose();
 			}
+			if (offscreen != null)
+			{
+				offscreen.Dispose();
+				clip.Dispose();
+			}
 			primary = new Surface(description, draw);
 			clip = new Clipper(draw);
 			clip.Window = panel;
@@ -98,7 +116,7 @@ namespace Audiogram
 				font2 = new Font("Arial", panel.Height / 20, FontStyle.Bold);
 				if (description != null)
 				{
-					IntPtr hf = font.ToHfont();
+					hf = font.ToHfont();
 					offscreen.FontHandle = hf;
 					offscreen.ColorFill(BackgroundColor);
 					if (Type == GraphType.HL)
@@ -109,6 +127,7 @@ namespace Audiogram
 					{
 						DrawSPLGraph();
 					}					
+					FreeHfont(hf);
 				}
 				// Drawing goes to the offscreen surface and is blitted in one step, so the window
 				// never shows a half-drawn chart.
@@ -225,8 +244,8 @@ namespace Audiogram
 					offscreen.FontHandle = hFont;
 					offscreen.ForeColor = Color.Blue;
 					offscreen.DrawText((int)(pt.xPos - (fSize)), (int)pt.yPos, "X", false);
-					hFont = font.ToHfont();
-					offscreen.FontHandle = hFont;
+					offscreen.FontHandle = hf;
+					FreeHfont(hFont);
 					if (ptLPrev != null)
 					{
 						offscreen.DrawWidth = 2;
@@ -248,7 +267,7 @@ namespace Audiogram
 					{
 						offscreen.DrawWidth = 2;
 						offscreen.DrawLine((int)ptRPrev.xPos, (int)(ptRPrev.yPos + fSize), (int)pt.xPos, (int)(pt.yPos + fSize));
-						offscreen.DrawWidth = 2;
+						offscreen.DrawWidth = 1;
 					}
 		    
 					ptRPrev = pt;				
@@ -259,8 +278,8 @@ namespace Audiogram
 					offscreen.FontHandle = hFont;
 					offscreen.ForeColor = Color.Blue;
 					offscreen.DrawText((int)(pt.xPos - (fSize)), (int)pt.yPos, "X", false);
-					hFont = font.ToHfont();
-					offscreen.FontHandle = hFont;
+					offscreen.FontHandle = hf;
+					FreeHfont(hFont);
 				}
 				else if (pt.Symbol == 4)
 				{

@@ -383,6 +383,17 @@ namespace SelvaLix
 
         #region Surface and Drawing
 
+        // On Windows, Font.ToHfont makes a GDI font that only DeleteObject frees; elsewhere the
+        // handle is the Font's own, and gdi32 has no DeleteObject.
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
+        private static void FreeHfont(IntPtr h)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                DeleteObject(h);
+        }
+
         /// <summary>
         /// Creates the primary surface, clipped to panel2, plus an offscreen back buffer. This must
         /// run after Format has sized panel2, and it is called again whenever the surfaces are
@@ -394,6 +405,7 @@ namespace SelvaLix
             IntPtr fh;
 
             if( primary2 != null ) primary2.Dispose();
+            if( offscreen2 != null ) { offscreen2.Dispose(); clip2.Dispose(); }
 
             desc.SurfaceCaps.PrimarySurface = true;
             fh = font.ToHfont();
@@ -480,6 +492,7 @@ namespace SelvaLix
                     level -= 20;
                 }
 
+                FreeHfont(fh);
                 fh = font3.ToHfont();
                 offscreen2.FontHandle = fh;
                 if(bCatch) offscreen2.DrawText(20, 40, "Catch Trial!",false);
@@ -506,6 +519,7 @@ namespace SelvaLix
                 // DrawFlags.Wait blocks until the blit can be performed instead of failing when
                 // the device is busy.
                 primary2.Draw(destination2, offscreen2, DrawFlags.Wait);
+                FreeHfont(fh);
             } 
             catch (SurfaceLostException) 
             {

@@ -66,11 +66,27 @@ namespace GenericGraph
         }
         public Modes Mode;
 
+        // On Windows, Font.ToHfont makes a GDI font that only DeleteObject frees; elsewhere the
+        // handle is the Font's own, and gdi32 has no DeleteObject.
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
+        private static void FreeHfont(IntPtr h)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                DeleteObject(h);
+        }
+
         private void CreateSurfaces()
         {
             if (primary != null)
             {
                 primary.Dispose();
+            }
+            if (offscreen != null)
+            {
+                offscreen.Dispose();
+                clip.Dispose();
             }
 
             // Create primary surface, which represents the front buffer.
@@ -118,6 +134,7 @@ namespace GenericGraph
                     IntPtr ptrfont = font.ToHfont();
                     offscreen.FontHandle = ptrfont;
                     offscreen.ColorFill(BackgroundColor);
+                    FreeHfont(ptrfont);
                     ptrfont = font.ToHfont();
                     offscreen.FontHandle = ptrfont;
                     offscreen.ForeColor = ForeColor;
@@ -140,6 +157,7 @@ namespace GenericGraph
                             DrawXYGraph();
                         }
                     }
+                    FreeHfont(ptrfont);
 
                 }
 
@@ -254,7 +272,7 @@ namespace GenericGraph
                 }
             }
 
-            
+            FreeHfont(ptrfont);
         }
         private void DrawXYGraph()
         {

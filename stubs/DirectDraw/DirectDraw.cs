@@ -31,11 +31,16 @@ namespace Microsoft.DirectX.DirectDraw
 		}
 	}
 
-	public class Clipper
+	public class Clipper : IDisposable
 	{
 		public Control Window;
 
 		public Clipper(Device device)
+		{
+		}
+
+		// A clipper holds nothing here.
+		public void Dispose()
 		{
 		}
 	}
