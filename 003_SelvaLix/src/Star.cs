@@ -804,6 +804,7 @@ namespace SelvaLix
 
 								if(temp2.buffer==null)
 								{
+									progress.Close();
 									MessageBox.Show("Error FreqShaping stim: " + temp2.strFile);
 									return false;
 								}
@@ -901,6 +902,7 @@ namespace SelvaLix
 
 								if(temp2.buffer==null)
 								{
+									progress.Close();
 									MessageBox.Show("Error FreqShaping stim: " + temp2.strFile);
 									return false;
 								}
@@ -1477,7 +1479,7 @@ namespace SelvaLix
 			switch(str)
 			{
 				case "primarystim":
-					if(mainmenu.def.nAdaptType>1)
+					if(mainmenu.def.nAdaptType==2)
 					{
 						if(Secondary.CurrentStim.nFreq>0) return Secondary.CurrentStim.strType + " " + Secondary.CurrentStim.nFreq.ToString();
 						return Secondary.CurrentStim.strFile;
@@ -1750,10 +1752,10 @@ namespace SelvaLix
 
 				// Cutoffs move in fractions of an octave, one step being 2^(1/nStepSize). With
 				// nStepSize 3 the ratio is about 1.26, so a cutoff of 1000 Hz becomes 793 Hz and
-				// F2 becomes 999 Hz. This sets up a band around the old cutoff.
+				// F2 becomes 999 Hz. This sets up a band around the stimulus's cutoff.
 				double r = 1.0/Primary.nStepSize;
 				double r2 = Math.Pow(2,r);
-				double temp2 = Primary.nCurrentCutoff/r2;
+				double temp2 = temp/r2;
 				Primary.nCurrentCutoff = (int)temp2;
 				temp2 = Primary.nCurrentCutoff * r2;
 				Primary.F2 = (int)temp2;
@@ -2011,8 +2013,8 @@ namespace SelvaLix
 			Random r = new Random(DateTime.Now.Millisecond);
 			int rInt = r.Next(100);
 			// A catch trial happens either with probability nCatchFreq percent, or is forced while
-			// the most recent recorded level is the −15 floor.
-			if(rInt < mainmenu.def.nCatchFreq || (Primary.nCurrentLevel<=-15 && (int)Primary.Levels[Primary.Levels.Count-1] == -15))
+			// the most recent recorded level is the −15 floor. Only adaptive tracks record levels.
+			if(rInt < mainmenu.def.nCatchFreq || (Primary.nCurrentLevel<=-15 && Primary.Levels.Count>0 && (int)Primary.Levels[Primary.Levels.Count-1] == -15))
 			{
 				Primary.CatchTrial = true;
 				timerCatch.Start();
@@ -2889,9 +2891,7 @@ namespace SelvaLix
 					if(bBandwidth)DecreaseLevel();
 					else IncreaseLevel();
 				}
-				else if(Primary.AdaptType == AdaptiveTypes.LowPass ||
-					Primary.AdaptType==AdaptiveTypes.BandPass ||
-					Primary.AdaptType==AdaptiveTypes.BandStop)
+				else if(Primary.AdaptType == AdaptiveTypes.LowPass)
 				{
 					if(bBandwidth)DecreaseCutoff();
 					else IncreaseCutoff();
@@ -3454,7 +3454,7 @@ namespace SelvaLix
 			output.WriteLine("%RAW DATA");
 			if(mainmenu.def.nAdaptType>0)
 			{
-				output.WriteLine("% Primary Stim,PresLevel,SecStim,CornerFreq,StimCat,Response,Correct,Action,Method,Ear");
+				output.WriteLine("% Primary Stim,PresLevel,SecStim,SecStimLevel,CornerFreq,StimCat,Response,Correct,Action,Method,Ear");
 			}
 			else output.WriteLine("% Primary Stim,PresLevel,SecStim,SecStimLevel,AltCat,StimCat,Response,Correct,Action,Method,Ear");
 			output.Flush();

@@ -154,6 +154,36 @@ namespace SelvaLix.Tests
         }
 
         [Fact]
+        public void AnAdaptAcrossPrimariesTrackIsListedUnderItsPrimary()
+        {
+            Form1 menu = Menu("across", "nAdaptType=3", "Methods=1", "bBandwidth=True", "bRandom=False",
+                "nPrimaryStep=10", "nSecondaryStep=5", "nChangeReversals=1", "nStopMode=1", "nStopReversals=2",
+                "listRes=primarystim", "PrimaryStims=" + Tone(1000, "1"), Btn("1", 0), Btn("0", 50));
+            Star star = null;
+            List<string> boxes = Dialogs.Answer("OK", () =>
+            {
+                star = Start(menu);
+                foreach (string cat in new[] { "1", "0", "1", "0", "1" })
+                    Answer(menu, star, cat);
+            });
+            Assert.Equal(new[] { "Ready?", "Done" }, boxes);
+            Assert.Contains("%,tone 1000,Threshold: 52.5  SD: 5", Finish(menu, star)[0]);
+        }
+
+        [Fact]
+        public void AFixedRunWithCatchTrialsPresentsALevelBelowTheFloor()
+        {
+            // no catch trial is drawn (nCatchFreq 0); the -20 dB level is below the -15 floor of an adaptive track
+            Form1 menu = Menu("catchfloor", "nAdaptType=0", "bRandom=False", "bCatchTrial=True", "nCatchFreq=0",
+                "listRes=primarystim", "PrimaryStims=" + Tone(500, "a", "|nOrigin:-20"), Btn("a", 0));
+            // the first trial is presented before Start returns; a fault there ends the run with an "Error:" box
+            Assert.Equal(new[] { "Ready?" }, Dialogs.Answer("OK", () => ((Button)menu.Controls["btnStart"]).PerformClick()));
+            Star star = Application.OpenForms.OfType<Star>().Last();
+            Assert.Equal(new[] { "Done" }, Dialogs.Answer("OK", () => Answer(menu, star, "a")));
+            Assert.Matches(@"\n500,-20,", Finish(menu, star)[0]);
+        }
+
+        [Fact]
         public void APressDuringACatchTrialBeforeAnyToneHasPlayedIsAFalsePositive()
         {
             // every trial may be a catch trial (never two in a row), so the first one is
