@@ -1143,10 +1143,11 @@ namespace SelvaLix
 			FileInfo f					= new FileInfo(mainmenu.txtResultFile.Text);
 			if (!f.Exists)
 				return false;
+			StreamReader sr					= null;
 			try
 			{
 				run.PreviousStims			= new ArrayList();
-				StreamReader sr				= new StreamReader(mainmenu.txtResultFile.Text);
+				sr							= new StreamReader(mainmenu.txtResultFile.Text);
 				string s					= sr.ReadLine();
 				while (s.Trim() != "SUBJECT DATA")
 					s = sr.ReadLine();
@@ -1217,6 +1218,8 @@ namespace SelvaLix
 			}
 			catch (Exception e)
 			{
+				if (sr != null)
+					sr.Close();
 				MessageBox.Show(res, "Error processing append file: " + e.Message);
 				return false;
 			}

@@ -456,7 +456,7 @@ namespace SelvaLix
 
                 audio.Draw(this.PointToScreen(panel1.Location));
 
-                destination2 = new Rectangle(panel2.Location, panel2.Size);
+                destination2 = new Rectangle(this.PointToScreen(panel2.Location), panel2.Size);
                 offscreen2.ColorFill(Color.Black);
 
                 fh = font.ToHfont();

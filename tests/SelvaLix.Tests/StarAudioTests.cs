@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -172,6 +173,29 @@ namespace SelvaLix.Tests
             double[] right = Enumerable.Range(0, bytes.Length / 8).Select(i => (double)BitConverter.ToInt32(bytes, i * 8 + 4)).Where(v => v != 0).ToArray();
             double level = menu.MaxAmplitude * Math.Pow(10, ((int)threshold - 10 - menu.CalDb) / 20);
             Assert.InRange(Math.Sqrt(right.Average(v => v * v)), 0.99 * level, 1.01 * level);
+            CloseResults();
+            menu.Dispose();
+        }
+
+        [Fact]
+        public void TheTrialChartStaysInItsPanelWhenTheResultsWindowIsMoved()
+        {
+            Form1 menu = Menu("chart", 1, "left 1000");
+            StarAudio audio = Audio(menu);
+            Dialogs.Answer("OK", () => audio.Init());
+            StarResults results = Application.OpenForms.OfType<StarResults>().Single(r => r.Star == audio);
+            // the tester restores the maximized window and moves it from the screen's corner
+            results.WindowState = FormWindowState.Normal;
+            results.Location = new Point(200, 150);
+            results.Refresh();
+            Application.DoEvents();
+            // the trial chart's panel is the one below the audiogram's
+            Panel chart = results.Controls.OfType<Panel>().OrderBy(p => p.Top).Last();
+            using (var bmp = new Bitmap(chart.Width, chart.Height))
+            {
+                chart.DrawToBitmap(bmp, new Rectangle(Point.Empty, chart.Size));
+                Assert.Equal(Color.Black.ToArgb(), bmp.GetPixel(chart.Width - 5, chart.Height - 5).ToArgb());
+            }
             CloseResults();
             menu.Dispose();
         }
