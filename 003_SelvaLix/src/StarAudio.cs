@@ -1127,6 +1127,9 @@ namespace SelvaLix
 		}
         public void Skip()
         {
+            // Once the test is done there is nothing left to skip.
+            if (!res.IsActive())
+                return;
             timerCatch.Stop();
             timer2.Stop();
             timer3.Stop();

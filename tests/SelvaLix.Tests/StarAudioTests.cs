@@ -82,6 +82,8 @@ namespace SelvaLix.Tests
                 Listen(audio, threshold, () => !audio.timer2.Enabled && !audio.timer.Enabled);
             });
             Assert.Equal(new[] { "Ready?", "Done" }, shown);
+            // the tester's Skip (button or key) after "Test Complete" finds nothing to skip
+            audio.Skip();
             // 40+ 30+ 20- (final phase, step 5) 25- 30+ 25- 30+: levels after the final-phase reversals are 25 and 30
             Stim[] stims = audio.run.Stims.Cast<Stim>().ToArray();
             Assert.All(stims.Take(2), s => Assert.Equal(27.5f, s.fThreshold));
