@@ -37,7 +37,7 @@ namespace WaveLib
 		public const int SCALE_32BIT = 0x7fffffff;
 		public const int SCALE_31BIT = 0x40000000;
 		public const int SCALE_24BIT = 0x7fffff;
-		public const int SCALE_23BIT = 4144304;
+		public const int SCALE_23BIT = 0x3fffff;
 
 		[DllImport("arsc.dll", EntryPoint = "_ar_dev_name@12", CallingConvention = CallingConvention.StdCall)]
 		public static extern int ar_dev_name (int dev, [Out] byte[] name, int len);
@@ -190,6 +190,7 @@ namespace WaveLib
       
       ARSC.intArscError = ARSC.ar_set_fmt(intDevice, aFormat);
 			if (ARSC.intArscError != 0) {
+				ARSC.ar_io_close(intDevice);
 				throw new ARSCException ("Error on Set Format", null);
 			}
 
@@ -220,6 +221,7 @@ namespace WaveLib
       
       ARSC.intArscError = ARSC.ar_set_fmt(intDevice, aFormat);
 			if (ARSC.intArscError != 0) {
+				ARSC.ar_io_close(intDevice);
 				throw new ARSCException ("Error on Set Format", null);
 			}
 

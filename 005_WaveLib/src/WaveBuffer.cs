@@ -470,11 +470,13 @@ namespace WaveLib
     {
       try
       {
-        // ms and basestream share the caller's stream, so SetLevel would read and write the same
-        // bytes.
+        // ms plays the caller's stream; basestream keeps its own copy, so SetLevel rebuilds ms
+        // from the unscaled samples, both channels as the caller routed them.
         ms = mem;
-        basestream = mem;
+        basestream = new System.IO.MemoryStream(mem.ToArray());
         reader = new System.IO.BinaryReader(ms);
+        writer = new System.IO.BinaryWriter(ms);
+        oEar = Ears.Both;
         ms.Seek(0, System.IO.SeekOrigin.Begin);
         return true;
       }
@@ -609,13 +611,14 @@ namespace WaveLib
 			double factor=1;
       // Cast 0 is taken as Peak: for example, newLevel 2097152 with MaxAmplitude 4194304 halves
       // every sample. Any other type scales to RMS: for newLevel 1000 and RMS 250, the factor is
-      // 4.
+      // 4. A silent buffer has no RMS (NaN) and keeps a factor of 1.
       if ((int)AmplificationType == 0) // peak...
         factor = (double)newLevel / (double)MaxAmplitude;
       else
       {
         GetRMS();
-        factor = (double)newLevel / RMS;
+        if (RMS > 0)
+          factor = (double)newLevel / RMS;
       }
 			nLevel = (int)newLevel;
 
@@ -708,9 +711,8 @@ namespace WaveLib
 			}
 
 			basestream.Seek(0, System.IO.SeekOrigin.Begin);
-			byte[] buf = basestream.GetBuffer();
-			// GetBuffer returns the whole internal array, which can be longer than the data, so
-			// unused capacity can be copied in as extra zeros.
+			// ToArray holds exactly the data, whatever the stream's capacity or how it was built.
+			byte[] buf = basestream.ToArray();
 			newms.Write(buf, 0, buf.Length);
 
 			for (int ind2=0; ind2<nzero; ind2++)
@@ -948,10 +950,12 @@ namespace WaveLib
         s = ((Single)peek/8388607f);
         pWriter.Write(s);
       }
+      // A silent frame stands in for the skipped last frame, so the data is as long as the header
+      // says.
       if (len % 2 == 1)
         pWriter.Write('\0');
-      pWriter.Write('\0');
-      pWriter.Write((short)0);
+      pWriter.Write(0f);
+      pWriter.Write(0f);
       pOutputFile.Flush();
       pOutputFile.Close();
       ms.Seek(0, System.IO.SeekOrigin.Begin);
@@ -1018,10 +1022,12 @@ namespace WaveLib
         peek=reader.ReadInt32();
         pWriter.Write(peek);
       }
+      // A silent frame stands in for the skipped last frame, so the data is as long as the header
+      // says.
       if (len % 2 == 1)
         pWriter.Write('\0');
-      pWriter.Write('\0');
-      pWriter.Write((short)0);
+      pWriter.Write((int)0);
+      pWriter.Write((int)0);
       pOutputFile.Flush();
       pOutputFile.Close();
       ms.Seek(0, System.IO.SeekOrigin.Begin);
@@ -1277,8 +1283,8 @@ namespace WaveLib
           twopif += amp;
           j++;
         }
-        // The second gap is fixed at SAMPLING_RATE/20 frames (50 ms). Interval is not used here.
-        for (i=0; i<SAMPLING_RATE/20; i++)
+        // The second gap is Interval long, as the first.
+        for (i=0; i<SAMPLING_RATE*Ms; i++)
         {
           writer.Write((int)0);
           writer.Write((int)0);
@@ -1363,8 +1369,8 @@ namespace WaveLib
         memory = ms;
 
       // Only the left channel of each frame is read. For example, 80 bytes hold 10 frames, giving
-      // 10 values in an array of 40. Entries after those stay 0.
-      float [] fl = new float[memory.Length/2];
+      // an array of 10 values.
+      float [] fl = new float[memory.Length/8];
       memory.Seek(0, System.IO.SeekOrigin.Begin);
       basereader = new System.IO.BinaryReader(memory);
       int ind=0;

@@ -45,7 +45,7 @@ namespace WaveLib {
 			{
 				// Length in milliseconds. For example, 176400 data bytes at 176400 average bytes
 				// per second gives 1000.
-				return (1000 * m_dataLength) / m_wfmt.nAvgBytesPerSec;
+				return (uint)((1000L * m_dataLength) / m_wfmt.nAvgBytesPerSec);
 			}
 		}
 
@@ -206,8 +206,9 @@ namespace WaveLib {
 				{
 					s1 = m_rdr.ReadInt16();
 					l = ConvertTo32(s1);
-					// Write each of the 44,100 samples a second.
-					for(int j=0; j < (44100/m_wfmt.nSamplesPerSec); j++)
+					// Input frame k fills output frames k*44100/rate up to (k+1)*44100/rate, so any
+					// rate makes 44,100 samples a second.
+					for(long j=i/2*44100L/m_wfmt.nSamplesPerSec; j < (i/2+1)*44100L/m_wfmt.nSamplesPerSec; j++)
 					{
 						// Write to the mono stream.
 						if(Ear ==WaveBuffer.Ears.Left || Ear == WaveBuffer.Ears.Both)
@@ -231,8 +232,8 @@ namespace WaveLib {
 					s2 = m_rdr.ReadInt16();
 					r = ConvertTo32(s2);
 
-					// Write each of the 44,100 sample a second.
-					for(int j=0; j < (44100/m_wfmt.nSamplesPerSec); j++)
+					// Write each of the 44,100 sample a second, as in the mono case.
+					for(long j=i/4*44100L/m_wfmt.nSamplesPerSec; j < (i/4+1)*44100L/m_wfmt.nSamplesPerSec; j++)
 					{
 						//Write left.
 						if(Ear == WaveBuffer.Ears.Left || Ear == WaveBuffer.Ears.Both)
@@ -264,7 +265,7 @@ namespace WaveLib {
 			{
 				// Read Mono.
 				//
-				for(int i=3; i < (m_wfmt.dataLength - (m_wfmt.nBlockAlign)); i +=(m_wfmt.nBlockAlign))
+				for(int i=0; i < (m_wfmt.dataLength - (m_wfmt.nBlockAlign)); i +=(m_wfmt.nBlockAlign))
 				{
 					if(m_wfmt.nBlockAlign == 4)
 					{
@@ -367,8 +368,8 @@ namespace WaveLib {
 					else
 						l = m_rdr.ReadInt32();
 
-					// Write each of the 44,100 samples a second.
-					for(int j=0; j < (44100/m_wfmt.nSamplesPerSec); j++)
+					// Write each of the 44,100 samples a second, as in Read16.
+					for(long j=i/m_wfmt.nBlockAlign*44100L/m_wfmt.nSamplesPerSec; j < (i/m_wfmt.nBlockAlign+1)*44100L/m_wfmt.nSamplesPerSec; j++)
 					{
 						// Write to the mono stream.
 						if(Ear ==WaveBuffer.Ears.Left || Ear == WaveBuffer.Ears.Both)
@@ -401,8 +402,8 @@ namespace WaveLib {
 						r = m_rdr.ReadInt32();
 					}
 
-					// Write each of the 44,100 sample a second.
-					for(int j=0; j < (44100/m_wfmt.nSamplesPerSec); j++)
+					// Write each of the 44,100 sample a second, as in Read16.
+					for(long j=i/m_wfmt.nBlockAlign*44100L/m_wfmt.nSamplesPerSec; j < (i/m_wfmt.nBlockAlign+1)*44100L/m_wfmt.nSamplesPerSec; j++)
 					{
 						//Write left.
 						if(Ear == WaveBuffer.Ears.Left || Ear == WaveBuffer.Ears.Both)
@@ -467,7 +468,7 @@ namespace WaveLib {
 			{
 				n = br.ReadInt32();
 				if(n != 0)
-					n = Math.Abs(n);
+					n = Math.Abs(Math.Max(n, -int.MaxValue));
 				if(n > AbsMax)
 					AbsMax = n;
 			}
@@ -478,9 +479,9 @@ namespace WaveLib {
 			double GainRatio;
 
 			// The gain brings the largest absolute sample up to MaxAmplitude. For example, a peak
-			// of 1048576 gives a ratio of 4.0. Files already at or above MaxAmplitude keep a gain
-			// of 1.
-			if(AbsMax < WaveFile.MaxAmplitude)
+			// of 1048576 gives a ratio of 4.0. Silent files and files already at or above
+			// MaxAmplitude keep a gain of 1.
+			if(AbsMax > 0 && AbsMax < WaveFile.MaxAmplitude)
 				GainRatio = (double)WaveFile.MaxAmplitude / AbsMax;
 			else
 				GainRatio = 1;

@@ -64,7 +64,7 @@ namespace WaveLib
     //try to get the textbox where to write the current segment
     if (ifrmParentForm!=null)
     {
-      // Picks tbCurSeg if present; otherwise the last TextBox scanned stays in itbCurSeg.
+      // Picks tbCurSeg if present; a form without one shows no segment.
       for (int c=0; c<ifrmParentForm.Controls.Count; c++)
       {
         if (ifrmParentForm.Controls[c].GetType()==typeof(System.Windows.Forms.TextBox))
@@ -73,6 +73,7 @@ namespace WaveLib
           if (itbCurSeg.Name=="tbCurSeg") {break;}
         }
       }
+      if ((itbCurSeg!=null) && (itbCurSeg.Name!="tbCurSeg")) {itbCurSeg=null;}
     }
 		return true;
 	}
@@ -175,6 +176,7 @@ namespace WaveLib
 		} 
 		catch (Exception Ex) 
 		{
+			ibolArscRunning=false;
 			MessageBox.Show(string.Format ("StartPlay(): {0}", Ex.Message));
 			return false;
 		}
@@ -265,8 +267,8 @@ namespace WaveLib
 
   /// <summary>
   /// Mixes one segment: each signal yields left then right per frame, summed as ints and shifted
-  /// left 8 bits into the upper 24 bits of each 32-bit sample. Sums are unclamped, so loud mixes
-  /// wrap.
+  /// left 8 bits into the upper 24 bits of each 32-bit sample. Sums past the 24-bit range are
+  /// clipped to it, so a loud mix does not wrap round to the opposite sign.
   /// </summary>
   private bool pMixSignals(ref MemoryStream mem,ArrayList list)
   {
@@ -283,6 +285,8 @@ namespace WaveLib
         out1+=wb.Read();
         out2+=wb.Read();
       }
+      out1 = Math.Max(-8388607, Math.Min(8388607, out1));
+      out2 = Math.Max(-8388607, Math.Min(8388607, out2));
       bw.Write(out1<<8);
       bw.Write(out2<<8);
     }

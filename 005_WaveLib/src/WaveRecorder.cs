@@ -63,6 +63,7 @@ namespace WaveLib
 		if (itbCurSeg.Name=="tbCurSeg") {break;}
 	      }
 	  }
+	if ((itbCurSeg!=null) && (itbCurSeg.Name!="tbCurSeg")) {itbCurSeg=null;}
       }
       return true;
     }
@@ -97,11 +98,11 @@ namespace WaveLib
 	  for (int cnt=0; cnt<NUM_SEGMENTS; cnt++) {apiBufferSizes[cnt] = iintSegmentSize;}
 	  
 	  ARSC.ARSCWrite ("Start(): Setting Xfer functions.\r\n");
-	  // These delegates are local to Record, held only while it runs; the fields fnIn and fnOut
-	  // are passed to the driver again from the input callback.
-	  ARSC.XferDelegate XferIn = new ARSC.XferDelegate(pInputTransfer);
-	  ARSC.XferDelegate Xfer = new ARSC.XferDelegate(pOutputTransfer);
-	  ARSC.intArscError = ARSC.ar_set_xfer_stdcall(iintDevice, XferIn, Xfer);
+	  // The delegates are kept in the fields fnIn and fnOut, so they stay reachable while the
+	  // driver calls them; the input callback passes the same ones to the driver again.
+	  fnIn = new ARSC.XferDelegate(pInputTransfer);
+	  fnOut = new ARSC.XferDelegate(pOutputTransfer);
+	  ARSC.intArscError = ARSC.ar_set_xfer_stdcall(iintDevice, fnIn, fnOut);
 	  if (ARSC.intArscError<0) {throw new ARSC.ARSCException ("Error on Setting Xfer Function(s)", null);}
 	  
     // Output area is twice the size the callback fills; the callback only writes the first half.

@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
 using WaveLib;
 using Xunit;
 
@@ -38,6 +42,178 @@ namespace SelvaLix.Tests
             var wb = new WaveBuffer();
             Assert.True(wb.Tone(level, hz, 0, ms, 10, 10, ear, false));
             return wb;
+        }
+
+        // A 16-bit PCM wave file of the given channels and rate holding samples (interleaved).
+        static void Wav16(string path, int rate, int channels, short[] samples)
+        {
+            using (var w = new BinaryWriter(File.Create(path)))
+            {
+                w.Write(System.Text.Encoding.ASCII.GetBytes("RIFF"));
+                w.Write(36 + samples.Length * 2);
+                w.Write(System.Text.Encoding.ASCII.GetBytes("WAVEfmt "));
+                w.Write(16); w.Write((short)1); w.Write((short)channels); w.Write(rate); w.Write(rate * channels * 2);
+                w.Write((short)(channels * 2)); w.Write((short)16);
+                w.Write(System.Text.Encoding.ASCII.GetBytes("data"));
+                w.Write(samples.Length * 2);
+                foreach (short x in samples) w.Write(x);
+            }
+        }
+
+        static short[] Sine(int hz, int rate, int count)
+        {
+            return Enumerable.Range(0, count).Select(i => (short)(16000 * Math.Sin(2 * Math.PI * hz * i / rate))).ToArray();
+        }
+
+        /// <summary>A menu holding a Star .def made of lines (short delays, one-screen game), its files in dir.</summary>
+        Form1 Menu(params string[] lines)
+        {
+            using (var pic = new Bitmap(8, 6))
+                pic.Save(Path.Combine(dir, "pic.png"), System.Drawing.Imaging.ImageFormat.Png);
+            string def = Path.Combine(dir, "test.def");
+            File.WriteAllLines(def, new[] { "nDelay=50", "nTimer=60000", "nGameDelayType=1", "bSingleScreen=True", "Feedback=pic.png",
+                "FeedbackLoc=0,0", "FeedbackSize=80,60", "strFeedbackDir=" + dir, "strStimDirectory=" + dir, "nAdaptType=0",
+                "bRandom=False", "listRes=primarystim" }.Concat(lines));
+            var menu = new Form1();
+            menu.txtResultFile.Text = Path.Combine(dir, "result.txt");
+            Assert.True(menu.ReadInitFile(def));
+            menu.Show();
+            return menu;
+        }
+
+        static void WaitUntil(Func<bool> done)
+        {
+            DateTime until = DateTime.Now.AddSeconds(20);
+            while (!done())
+            {
+                Assert.True(DateTime.Now < until, "timed out");
+                Application.DoEvents();
+                Thread.Sleep(5);
+            }
+        }
+
+        static void Click(Form1 menu, string text)
+        {
+            menu.def.Buttons.Cast<Button>().First(b => b.Text == text).PerformClick();
+        }
+
+        // Lengths of the runs of at least min silent frames in x.
+        static int[] Gaps(double[] x, int min)
+        {
+            var gaps = new List<int>();
+            int run = 0;
+            foreach (double v in x.Concat(new[] { 1.0 }))
+            {
+                if (v == 0) { run++; continue; }
+                if (run >= min) gaps.Add(run);
+                run = 0;
+            }
+            return gaps.ToArray();
+        }
+
+        [Fact]
+        public void StarPlaysPulsesAndWaveFilesAsTheyAreMade()
+        {
+            Wav16(Path.Combine(dir, "tone48k.wav"), 48000, 1, Sine(440, 48000, 9600));   // 200 ms at 48 kHz
+            Wav16(Path.Combine(dir, "silent.wav"), 44100, 1, new short[4410]);
+            Form1 menu = Menu(
+                "PrimaryStims=strType:pulse|nFreq:1000|nLength:100|nRise:10|nFall:10|nInterval:100|nOrigin:60|strEar:both|AmpType:Peak|strDesiredResponse:a",
+                "PrimaryStims=strType:wave|strFile:tone48k.wav|strEar:both|AmpType:Peak|nOrigin:60|strDesiredResponse:a",
+                "PrimaryStims=strType:wave|strFile:silent.wav|strEar:both|AmpType:Peak|nOrigin:60|strDesiredResponse:a",
+                "PrimaryStims=strType:wave|strFile:silent.wav|strEar:both|AmpType:RMS|nOrigin:60|strDesiredResponse:a",
+                "Buttons=Text:a|strCat:a|X:0|Y:70|Width:40|Height:30");
+            var played = new List<double[]>();
+            Star star = null;
+            List<string> boxes = Dialogs.Answer("OK", () =>
+            {
+                ((Button)menu.Controls["btnStart"]).PerformClick();
+                star = Application.OpenForms.OfType<Star>().Last();
+                for (int i = 0; i < 4; i++)
+                {
+                    WaitUntil(() => star.timer.Enabled);
+                    played.Add(Channel(Ints(star.player.Signals[0].ms), 0));
+                    Click(menu, "a");
+                    WaitUntil(() => !star.timer3.Enabled);
+                }
+            });
+            star.Close();
+            menu.Close();
+            Assert.Equal(new[] { "Ready?", "Done" }, boxes);
+
+            // three 100 ms pulses, both gaps of the 100 ms interval
+            Assert.Equal(2, Gaps(played[0], 1000).Length);
+            Assert.All(Gaps(played[0], 1000), g => Assert.InRange(g, 4400, 4420));
+            // 48 kHz is brought to 44.1 kHz: 200 ms of the tone
+            Assert.InRange(played[1].Length, 8818, 8822);
+            Assert.InRange(played[1].Max(), 1, 8388607);
+            // silence stays silent at a peak or RMS level
+            Assert.All(played[2].Concat(played[3]), x => Assert.Equal(0, x));
+        }
+
+        [Fact]
+        public void StarIntervalsPadShapedAndMadeStimuliEvenly()
+        {
+            Wav16(Path.Combine(dir, "short.wav"), 44100, 1, Sine(1000, 44100, 2646));   // 60 ms
+            Form1 menu = Menu("bInterval=True", "nIntervalLen=60", "nIntervalSpace=50", "strSecondaryOrder=block",
+                "PrimaryStims=strType:wave|strFile:short.wav|strEar:both|AmpType:Peak|nOrigin:60|strDesiredResponse:0",
+                "SecondaryStims=strType:tone|nFreq:250|nLength:60|nRise:5|nFall:5|nOrigin:60|strEar:both|AmpType:Peak|strDesiredResponse:1",
+                "Buttons=Text:0|strCat:0|X:0|Y:70|Width:40|Height:30", "Buttons=Text:1|strCat:1|X:50|Y:70|Width:40|Height:30",
+                "Buttons=Text:respond|strCat:respond|X:100|Y:70|Width:40|Height:30");
+            // frequency shaping hands the wave file over through SetMS
+            menu.txtFreqShape.Text = Path.Combine(dir, "flat.shp");
+            File.WriteAllText(menu.txtFreqShape.Text, "LFreqs=0,16384\nLAtten=0,0\nRFreqs=0,16384\nRAtten=0,0\n");
+            var played = new List<double[]>();
+            Star star = null;
+            List<string> boxes = Dialogs.Answer("OK", () =>
+            {
+                ((Button)menu.Controls["btnStart"]).PerformClick();
+                star = Application.OpenForms.OfType<Star>().Last();
+                WaitUntil(() => menu.def.Buttons.Cast<Button>().Last().BackColor == Color.Green);
+                played.Add(Channel(Ints(star.player.Signals[0].ms), 0));
+                played.Add(Channel(Ints(star.player.Signals[1].ms), 0));
+                Click(menu, "0");
+            });
+            star.Close();
+            menu.Close();
+            Assert.Contains("Done", boxes);
+
+            // each is padded to the interval length plus 100 ms, half the silence before it and half after
+            foreach (double[] x in played)
+            {
+                int before = Array.FindIndex(x, v => v != 0), after = x.Length - 1 - Array.FindLastIndex(x, v => v != 0);
+                Assert.InRange(before, 2205, 2215);
+                Assert.InRange(after, 2205, 2215);
+                Assert.InRange(x.Length, 7050, 7060);
+            }
+        }
+
+        [Fact]
+        public void APlayerPlaysAgainAfterADeviceFailure()
+        {
+            var player = new WavePlayer();
+            player.Init();
+            WaveBuffer tone = Tone(1000000, 1000, 200, "both");
+            player.Signals[0] = tone;
+            // a format the driver refuses leaves the device closed, so nothing plays on it
+            Assert.Throws<ARSC.ARSCException>(() => ARSC.ARSCOpenSoundCard(44100, 0, 2, 0, 1));
+            tone.Play();
+            Assert.Single(Dialogs.Answer("OK", () => Assert.False(player.Play())));
+            // once it is opened, the next Play plays the tone to its end
+            Assert.True(player.Open());
+            tone.Play();
+            Assert.True(player.Play());
+            Assert.Equal(WaveBuffer.WaveStatus.Done, tone.Status);
+            player.Close();
+        }
+
+        [Fact]
+        public void WaveFileTellsTheLengthOfALongFile()
+        {
+            var file = new FileInfo(Path.Combine(dir, "long.wav"));
+            Wav16(file.FullName, 44100, 2, new short[44100 * 2 * 30]);   // 30 s, 5.3 MB of samples
+            var wf = new WaveFile(file, WaveBuffer.Ears.Both, AmplificationTypes.None);
+            Assert.True(wf.Open());
+            Assert.Equal(30000u, wf.Milliseconds);
         }
 
         [Fact]
@@ -136,6 +312,16 @@ namespace SelvaLix.Tests
             set.SetLevel(2000000);
             set.SetLevel(2000000);
             Assert.InRange(Ints(set.ms).Max(), 1999000, 2000000);
+
+            // So does one handed over with ManualBuffer, as a complex stim's mix is.
+            var manual = new WaveBuffer();
+            MemoryStream mix = Tone(WaveBuffer.MaxAmplitude, 1000, 300, "both").ms;
+            int length = Ints(mix).Length;
+            manual.ManualBuffer(ref mix);
+            Assert.True(manual.SetLevel(2000000));
+            Assert.True(manual.SetLevel(1000000));
+            Assert.Equal(length, Ints(manual.ms).Length);
+            Assert.InRange(Ints(manual.ms).Max(), 999000, 1000000);
         }
 
         // Mean power over 20 frequencies from lo to hi Hz.
