@@ -111,6 +111,7 @@ namespace SelvaLix.Tests
             chirp.Init();
             menu.LeftCal = menu.RightCal = null;
             string file = Path.Combine(Path.GetTempPath(), "selvalix-chirp-broken.cal");
+            File.Delete(file);
             Assert.Single(Dialogs.Answer("OK", () => ChooseFile(file, () => Call(chirp, "btnSaveCal_Click", null, EventArgs.Empty))));
 
             File.WriteAllLines(file, new[] { "2", "1", "24", "4.875", "10.2", "LEFT RESPONSE", "loud" });
