@@ -592,6 +592,8 @@ namespace SelvaLix
 
 		private void CategoricalLoudness_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
+			// A presentation still waiting out its delay must not play once the device is closed.
+			InterStimDelay.Stop();
 			player.Close();
 			if( dlg != null )
 				dlg.Close();
@@ -847,9 +849,9 @@ namespace SelvaLix
 			Phase = CLPhase.GetPositiveResponse;
 			if( GetNextStim() )
 			{
-				// Anchored trials need a known Max from an earlier run. A Max below 0 forces the
-				// full min/max search.
-				if( !def.bAnchoredTrials || CurrentStim.Max < 0 )
+				// Anchored trials need a known Max and tested levels from an earlier run. A Max
+				// below 0 or no tested levels forces the full min/max search.
+				if( !def.bAnchoredTrials || CurrentStim.Max < 0 || CurrentStim.TestedLevels.Count == 0 )
 				{
 					// Levels left over from a previous run are kept as a past run before a new
 					// search starts.
@@ -1127,7 +1129,7 @@ namespace SelvaLix
 			player.Signals[0] = CurrentStim.s.buffer;
 			player.Signals[0].SetLevel( v1 );
 			player.Signals[0].Play();
-			player.Signals[0].AmplificationType = mainmenu.def.PrimaryStims[0].AmpType;
+			player.Signals[0].AmplificationType = CurrentStim.s.AmpType;
 			player.Play();
 
 			bButtons = true;
@@ -1155,7 +1157,7 @@ namespace SelvaLix
 			}
 			else if( CurrentStim.s.strType != "wave" )
 			{
-				v1 = mainmenu.GetV2( fCurrentLevel-mainmenu.def.PrimaryStims[ 0 ].attenuation, CurrentStim.s.nFreq, CurrentStim.s.strEar );
+				v1 = mainmenu.GetV2( fCurrentLevel-CurrentStim.s.attenuation, CurrentStim.s.nFreq, CurrentStim.s.strEar );
 				if( v1 > mainmenu.MaxAmplitude )
 				{
 					MessageBox.Show
@@ -1595,6 +1597,7 @@ namespace SelvaLix
 					{
 					}
 				}
+				sr.Close();
 				CurrentStim.TestedLevels = sl;
 				Refresh();
 			}
@@ -1630,8 +1633,8 @@ namespace SelvaLix
 			{
 				for( int i = 0; i < CurrentStim.PastLevels.Count; i++ )
 				{
-					// Each past run gets its colour by its position in PastLevels.
-					DrawCircles( dc, colors[i], (SortedList) CurrentStim.PastLevels[i], (i+1)*4 );
+					// Each past run gets its colour by its position in PastLevels, the ten colours in turn.
+					DrawCircles( dc, colors[i % colors.Length], (SortedList) CurrentStim.PastLevels[i], (i+1)*4 );
 				}
 
 				if( CurrentStim.TestedLevels.Count > 1 )

@@ -161,16 +161,16 @@ namespace SelvaLix
 		}
 
 		/// <summary>
-		/// Clear does not mirror the constructor exactly. It sets bMixSecondary to true where the
-		/// constructor sets false. It also leaves PairedStims, bAnchoredTrials, bIndependentTrials,
-		/// bPlayLRStereo, nChangeFeedback, FeedbackLoc, FeedbackSize and the four attenuation and
-		/// frequency arrays as they were. A new field has to be set in both places.
+		/// Clear sets the defaults the constructor sets. It leaves bIndependentTrials, which
+		/// neither sets, and the four attenuation and frequency arrays as they were. A new field
+		/// has to be set in both places.
 		/// </summary>
 		public void Clear()
 		{
 			strStimDirectory = string.Empty;
 			PrimaryStims=new System.Collections.Generic.List<Stim>();
 			SecondaryStims=new ArrayList();
+			PairedStims=new ArrayList();
 			Buttons = new ArrayList();
 			Feedback= new ArrayList();
 			strInitFile="Init.def";
@@ -189,7 +189,9 @@ namespace SelvaLix
 			bFrequencyShaping=false;
 			nFreqShapeSecondary=0;
 			bCL=false;
-			bMixSecondary=true;
+			bAnchoredTrials=false;
+			bMixSecondary=false;
+			bPlayLRStereo=false;
 			nAdaptType=0;
 			nIntervalLen=2000;
 			nIntervalSpace=250;
@@ -215,10 +217,13 @@ namespace SelvaLix
 			nCLButtons=11;
 			nSpecialPatNextButton=0;
 			dwStdErrVal=1.8;
+			nChangeFeedback=1;
 			PrimaryAdapt = AdaptiveTypes.None;
 			strFeedbackDir=string.Empty;
 			strGameDir=string.Empty;
 			strSecondaryOrder="Block";
+			FeedbackLoc=new Point(100,10);
+			FeedbackSize= new Point(600,500);
 			Methods = new ArrayList();
 			CLButtonsLayout=0;
 			CLUseAdaptive=true;

@@ -106,6 +106,101 @@ namespace SelvaLix.Tests
             Assert.Equal("95.7", FindMax(new Form1 { CalDb = 95.7 }, "left"));
         }
 
+        [Fact]
+        public void EachStimulusPlaysAtItsOwnAmplificationTypeAndAttenuation()
+        {
+            // The second tone is RMS with 10 dB attenuation: each time it plays, its samples' RMS is
+            // the amplitude of its level less 10 dB, as the first (Peak, unattenuated) tone is rated.
+            var menu = new Form1();
+            var ratios = new System.Collections.Generic.List<double>();
+            Func<double, int> listener = level =>
+            {
+                var cl = Application.OpenForms.OfType<CategoricalLoudness>().Last();
+                if (cl.Controls["txtPrimary"].Text.StartsWith("2000"))
+                    ratios.Add(Rms(cl.player.Signals[0].ms) / menu.GetV2(level - 10, 2000, "both"));
+                return Rate(level, 30, 90);
+            };
+            string second = Tone.Replace("1000", "2000").Replace("Peak", "RMS") + "both|attenuation:10\n";
+            string result;
+            Run(menu, Tone + "both\n" + second, listener, c => ratios.Count >= 3, out result).Close();
+            foreach (double ratio in ratios)
+                Assert.InRange(ratio, 0.98, 1.02);
+        }
+
+        [Fact]
+        public void ClosingTheWindowDuringTheDelayPlaysNothingMore()
+        {
+            int answers = 0;
+            string result;
+            var cl = Run(new Form1(), "nDelay=300\n" + Tone + "both\n", level => { answers++; return 5; }, c => answers == 1, out result);
+            var shown = Dialogs.Answer("OK", () =>
+            {
+                cl.Close();
+                var wait = Stopwatch.StartNew();
+                while (wait.ElapsedMilliseconds < 1000)
+                    Application.DoEvents();
+            });
+            Assert.Empty(shown);
+        }
+
+        static double Rms(MemoryStream ms)
+        {
+            byte[] b = ms.ToArray();
+            double sum = 0;
+            int n = 0;
+            for (int i = 0; i + 4 <= b.Length; i += 4)
+            {
+                double v = BitConverter.ToInt32(b, i);
+                if (v != 0) { sum += v * v; n++; }
+            }
+            return Math.Sqrt(sum / n);
+        }
+
+        [Fact]
+        public void LoadGraphDrawsAGraphFileOfMoreThanTenRuns()
+        {
+            string grp = Path.Combine(Path.GetTempPath(), "selvalix-tests", "twelve.grp");
+            Directory.CreateDirectory(Path.GetDirectoryName(grp));
+            File.WriteAllText(grp, string.Concat(Enumerable.Range(0, 12).Select(k => "\n40,10\n60,25\n80," + (40 + k) + "\n")));
+            var errors = new System.Collections.Generic.List<Exception>();
+            System.Threading.ThreadExceptionEventHandler caught = (s, e) => errors.Add(e.Exception);
+            Application.ThreadException += caught;
+            try
+            {
+                string result;
+                var cl = Run(new Form1(), Tone + "both\n", level => 10, c =>
+                {
+                    ChooseFile(grp, () => ((Button)c.Controls["btnLoadGraph"]).PerformClick());
+                    return true;
+                }, out result);
+                cl.Close();
+            }
+            finally { Application.ThreadException -= caught; }
+            Assert.Empty(errors);
+        }
+
+        /// <summary>Runs action; the file dialog it shows gets path as its file name and is answered
+        /// with its Open button.</summary>
+        static void ChooseFile(string path, Action action)
+        {
+            var t = new Timer { Interval = 50 };
+            t.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms)
+                {
+                    if (!f.GetType().FullName.Contains("DialogForm"))
+                        continue;
+                    foreach (var c in f.Controls.OfType<ComboBox>().Where(c => c.DropDownStyle == ComboBoxStyle.DropDown))
+                        c.Text = path;
+                    f.Controls.OfType<Button>().Single(c => c.Text == "Open").PerformClick();
+                    return;
+                }
+            };
+            t.Start();
+            try { action(); }
+            finally { t.Stop(); t.Dispose(); }
+        }
+
         static string FindMax(Form1 menu, string ear)
         {
             string result;
