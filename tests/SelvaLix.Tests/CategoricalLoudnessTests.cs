@@ -170,35 +170,13 @@ namespace SelvaLix.Tests
                 string result;
                 var cl = Run(new Form1(), Tone + "both\n", level => 10, c =>
                 {
-                    ChooseFile(grp, () => ((Button)c.Controls["btnLoadGraph"]).PerformClick());
+                    Dialogs.ChooseFile(grp, () => ((Button)c.Controls["btnLoadGraph"]).PerformClick());
                     return true;
                 }, out result);
                 cl.Close();
             }
             finally { Application.ThreadException -= caught; }
             Assert.Empty(errors);
-        }
-
-        /// <summary>Runs action; the file dialog it shows gets path as its file name and is answered
-        /// with its Open button.</summary>
-        static void ChooseFile(string path, Action action)
-        {
-            var t = new Timer { Interval = 50 };
-            t.Tick += (s, e) =>
-            {
-                foreach (Form f in Application.OpenForms)
-                {
-                    if (!f.GetType().FullName.Contains("DialogForm"))
-                        continue;
-                    foreach (var c in f.Controls.OfType<ComboBox>().Where(c => c.DropDownStyle == ComboBoxStyle.DropDown))
-                        c.Text = path;
-                    f.Controls.OfType<Button>().Single(c => c.Text == "Open").PerformClick();
-                    return;
-                }
-            };
-            t.Start();
-            try { action(); }
-            finally { t.Stop(); t.Dispose(); }
         }
 
         static string FindMax(Form1 menu, string ear)

@@ -8,35 +8,6 @@ namespace SelvaLix.Tests
 {
     public class ChirpTests
     {
-        /// <summary>Runs action; each file dialog it shows gets path as its file name and is answered
-        /// with its Save/Open button (Mono's dialog is a form of plain controls).</summary>
-        static void ChooseFile(string path, Action action)
-        {
-            var t = new Timer { Interval = 50 };
-            t.Tick += (s, e) =>
-            {
-                foreach (Form f in Application.OpenForms)
-                {
-                    if (!f.GetType().FullName.Contains("DialogForm"))
-                        continue;
-                    Button ok = null;
-                    foreach (Control c in f.Controls)
-                    {
-                        var name = c as ComboBox;
-                        if (name != null && name.DropDownStyle == ComboBoxStyle.DropDown)
-                            name.Text = path;
-                        if (c is Button && (c.Text == "Save" || c.Text == "Open"))
-                            ok = (Button)c;
-                    }
-                    ok.PerformClick();
-                    return;
-                }
-            };
-            t.Start();
-            try { action(); }
-            finally { t.Stop(); t.Dispose(); }
-        }
-
         static void Call(Chirp chirp, string method, params object[] args)
         {
             typeof(Chirp).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chirp, args);
@@ -79,9 +50,9 @@ namespace SelvaLix.Tests
 
             string file = Path.Combine(Path.GetTempPath(), "selvalix-chirp-test.cal");
             File.Delete(file);
-            ChooseFile(file, () => Call(chirp, "btnSaveCal_Click", null, EventArgs.Empty));
+            Dialogs.ChooseFile(file, () => Call(chirp, "btnSaveCal_Click", null, EventArgs.Empty));
             menu.LeftCal = menu.RightCal = null;
-            ChooseFile(file, () => Call(chirp, "btnLoadCal_Click", null, EventArgs.Empty));
+            Dialogs.ChooseFile(file, () => Call(chirp, "btnLoadCal_Click", null, EventArgs.Empty));
 
             Assert.Equal("Chirp Calibration: " + file, menu.GetLCal());
             foreach (var pair in new[] { new[] { left, menu.LeftCal }, new[] { right, menu.RightCal } })
@@ -112,10 +83,10 @@ namespace SelvaLix.Tests
             menu.LeftCal = menu.RightCal = null;
             string file = Path.Combine(Path.GetTempPath(), "selvalix-chirp-broken.cal");
             File.Delete(file);
-            Assert.Single(Dialogs.Answer("OK", () => ChooseFile(file, () => Call(chirp, "btnSaveCal_Click", null, EventArgs.Empty))));
+            Assert.Single(Dialogs.Answer("OK", () => Dialogs.ChooseFile(file, () => Call(chirp, "btnSaveCal_Click", null, EventArgs.Empty))));
 
             File.WriteAllLines(file, new[] { "2", "1", "24", "4.875", "10.2", "LEFT RESPONSE", "loud" });
-            Assert.Single(Dialogs.Answer("OK", () => ChooseFile(file, () => Call(chirp, "btnLoadCal_Click", null, EventArgs.Empty))));
+            Assert.Single(Dialogs.Answer("OK", () => Dialogs.ChooseFile(file, () => Call(chirp, "btnLoadCal_Click", null, EventArgs.Empty))));
             Assert.Null(menu.LeftCal);
             chirp.Close();
             menu.Close();

@@ -37,5 +37,34 @@ namespace SelvaLix.Tests
             finally { t.Stop(); t.Dispose(); }
             return captions;
         }
+
+        /// <summary>Runs action; each file dialog it shows gets path as its file name and is answered
+        /// with its Save/Open button (Mono's dialog is a form of plain controls).</summary>
+        public static void ChooseFile(string path, System.Action action)
+        {
+            var t = new Timer { Interval = 50 };
+            t.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms)
+                {
+                    if (!f.GetType().FullName.Contains("DialogForm"))
+                        continue;
+                    Button ok = null;
+                    foreach (Control c in f.Controls)
+                    {
+                        var name = c as ComboBox;
+                        if (name != null && name.DropDownStyle == ComboBoxStyle.DropDown)
+                            name.Text = path;
+                        if (c is Button && (c.Text == "Save" || c.Text == "Open"))
+                            ok = (Button)c;
+                    }
+                    ok.PerformClick();
+                    return;
+                }
+            };
+            t.Start();
+            try { action(); }
+            finally { t.Stop(); t.Dispose(); }
+        }
     }
 }

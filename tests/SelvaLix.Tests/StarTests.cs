@@ -55,7 +55,7 @@ namespace SelvaLix.Tests
             return Application.OpenForms.OfType<Star>().Last();
         }
 
-        static void WaitUntil(Func<bool> done)
+        internal static void WaitUntil(Func<bool> done)
         {
             DateTime until = DateTime.Now.AddSeconds(20);
             while (!done())

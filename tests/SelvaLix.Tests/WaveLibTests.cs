@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using WaveLib;
 using Xunit;
@@ -81,17 +80,6 @@ namespace SelvaLix.Tests
             return menu;
         }
 
-        static void WaitUntil(Func<bool> done)
-        {
-            DateTime until = DateTime.Now.AddSeconds(20);
-            while (!done())
-            {
-                Assert.True(DateTime.Now < until, "timed out");
-                Application.DoEvents();
-                Thread.Sleep(5);
-            }
-        }
-
         static void Click(Form1 menu, string text)
         {
             menu.def.Buttons.Cast<Button>().First(b => b.Text == text).PerformClick();
@@ -130,10 +118,10 @@ namespace SelvaLix.Tests
                 star = Application.OpenForms.OfType<Star>().Last();
                 for (int i = 0; i < 4; i++)
                 {
-                    WaitUntil(() => star.timer.Enabled);
+                    StarTests.WaitUntil(() => star.timer.Enabled);
                     played.Add(Channel(Ints(star.player.Signals[0].ms), 0));
                     Click(menu, "a");
-                    WaitUntil(() => !star.timer3.Enabled);
+                    StarTests.WaitUntil(() => !star.timer3.Enabled);
                 }
             });
             star.Close();
@@ -168,7 +156,7 @@ namespace SelvaLix.Tests
             {
                 ((Button)menu.Controls["btnStart"]).PerformClick();
                 star = Application.OpenForms.OfType<Star>().Last();
-                WaitUntil(() => menu.def.Buttons.Cast<Button>().Last().BackColor == Color.Green);
+                StarTests.WaitUntil(() => menu.def.Buttons.Cast<Button>().Last().BackColor == Color.Green);
                 played.Add(Channel(Ints(star.player.Signals[0].ms), 0));
                 played.Add(Channel(Ints(star.player.Signals[1].ms), 0));
                 Click(menu, "0");
