@@ -8,12 +8,12 @@ namespace AdaptiveResponse
         public double standardDev;
         public double standardError;
         private ArrayList responses;
-        private ArrayList SecondaryResponses;
+        private ArrayList ReversalLevels;
         public int Reversals;
         private StepType stepType;
         private int Direction;
         private ARMethod method;
-        private int ErrorCheat;
+        private int CurrentLevel;
         private int nCount;
         public bool LastResponse;
         public bool ForceComplete;
@@ -47,12 +47,12 @@ namespace AdaptiveResponse
         {
             standardError = 0.00;
             responses = new ArrayList();
-            SecondaryResponses = new ArrayList();
+            ReversalLevels = new ArrayList();
             Reversals = 0;
             stepType = StepType.Primary;
             Direction = 0;
             method = ARMethod.Fifty;
-            ErrorCheat = 50;
+            CurrentLevel = 50;
             nCount = 0;
             ForceComplete = false;
         }
@@ -60,7 +60,7 @@ namespace AdaptiveResponse
         {
             // The level is stored before the ForceComplete check, so a reversal recorded by this
             // call uses the level just presented.
-            ErrorCheat = nLevel;
+            CurrentLevel = nLevel;
 			bStopable = false;
             if (ForceComplete)
                 return Action.Complete;
@@ -86,7 +86,7 @@ namespace AdaptiveResponse
 
                     stepType = StepType.Secondary;
                     Reversals = 0;
-                    SecondaryResponses.Clear();
+                    ReversalLevels.Clear();
                 }
             }
             else if (stepType == StepType.Secondary)
@@ -106,11 +106,11 @@ namespace AdaptiveResponse
             // first.
             standardError = 5.00;
             responses = new ArrayList();
-            SecondaryResponses.Clear();
+            ReversalLevels.Clear();
             Reversals = 0;
             stepType = StepType.Primary;
             Direction = 0;
-            ErrorCheat = 50;
+            CurrentLevel = 50;
             nCount = 0;
             ForceComplete = false;
         }
@@ -134,8 +134,8 @@ namespace AdaptiveResponse
                     //the standard deviation and standard error are recalculated
                     GetStandardError();
                     Reversals++;
-                    //the value is added to the secondary values list
-                    SecondaryResponses.Add(ErrorCheat);
+                    //the level is added to the list of reversal levels
+                    ReversalLevels.Add(CurrentLevel);
                 }
                 // Direction 2 means the last move came from true answers and 1 means from false
                 // ones. 0 means no move yet, so the first move never counts as a reversal.
@@ -153,7 +153,7 @@ namespace AdaptiveResponse
                     if (Direction == 1)
                     {
                         Reversals++;
-                        SecondaryResponses.Add(ErrorCheat);
+                        ReversalLevels.Add(CurrentLevel);
                     }
                     Direction = 2;
                     nCount = 0;
@@ -169,7 +169,7 @@ namespace AdaptiveResponse
                 if (Direction == 2)
                 {
                     Reversals++;
-                    SecondaryResponses.Add(ErrorCheat);
+                    ReversalLevels.Add(CurrentLevel);
                 }
                 Direction = 1;
                 nCount = 0;
@@ -184,7 +184,7 @@ namespace AdaptiveResponse
                     if (Direction == 2)
                     {
                         Reversals++;
-                        SecondaryResponses.Add(ErrorCheat);
+                        ReversalLevels.Add(CurrentLevel);
                     }
                     Direction = 1;
                     nCount = 0;
@@ -197,25 +197,25 @@ namespace AdaptiveResponse
         {
             // Three or fewer reversal levels give no usable spread, so the error is held at 5.00.
             // The stop test cannot pass on it while StdErrVal stays below that.
-            if (SecondaryResponses.Count <= 3)
+            if (ReversalLevels.Count <= 3)
             {
                 standardError = 5.00;
                 return;
             }
 
-            double sum1 = 0;
-            double sum2 = 0;
-            int sum3 = SecondaryResponses.Count;
+            double sumSquares = 0;
+            double sum = 0;
+            int n = ReversalLevels.Count;
 
-            foreach (int i in SecondaryResponses)
+            foreach (int i in ReversalLevels)
             {
-                sum1 += (i * i);
-                sum2 += i;
+                sumSquares += (i * i);
+                sum += i;
             }
             // Sample standard deviation as (n*Σx² − (Σx)²) / (n(n−1)). Example: levels 40,50,40,50
             // give (4*8200 − 180²)/12 = 33.3, so stDev ≈ 5.77 and standardError ≈ 2.89.
-            double stDev = Math.Sqrt(((sum3 * sum1) - (sum2 * sum2)) / (sum3 * (sum3 - 1)));
-            double sError = stDev / Math.Sqrt(sum3);
+            double stDev = Math.Sqrt(((n * sumSquares) - (sum * sum)) / (n * (n - 1)));
+            double sError = stDev / Math.Sqrt(n);
             standardDev = stDev;
             standardError = sError;
         }
