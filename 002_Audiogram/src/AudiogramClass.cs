@@ -411,7 +411,7 @@ namespace Audiogram
 			pt.xPos = (float)xPos;
             
 			// SPL is plotted inverted, so higher levels appear higher up. HL keeps 0 at the top.
-			if ((int)this.Type == (int)GraphType.SPL)
+			if (this.Type == GraphType.SPL)
 			{
 				yPos = 120 - pt.Threshold;
 			}
