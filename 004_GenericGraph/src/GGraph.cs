@@ -177,7 +177,7 @@ namespace GenericGraph
             int xline = 20;
 
             int width = FindMaxX();
-            double maxPixPerX = 0;
+            double pixPerY = 0;
             double xincr = ( panel.Width - 32d) / width;
             double xpos = 0;
 
@@ -189,7 +189,7 @@ namespace GenericGraph
             // draw y lines and values
             if (!negative)
             {
-                maxPixPerX = (double)(drawheight / maxvalue);
+                pixPerY = drawheight / maxvalue;
 
                 for (int ii = 4 ; ii >= 0 ; ii--)
                 {
@@ -199,7 +199,7 @@ namespace GenericGraph
             }
             else
             {
-                maxPixPerX = (double)(drawheight / (2*maxvalue));
+                pixPerY = drawheight / (2*maxvalue);
 
                 for (int ii = 4; ii >= 0; ii--)
                 {
@@ -233,9 +233,9 @@ namespace GenericGraph
                     int newx = (int)xpos + xline;
                     int newy = 0;
                     if (!negative)
-                        newy = (int)(panel.Height - 20 - maxPixPerX * x);
+                        newy = (int)(panel.Height - 20 - pixPerY * x);
                     else
-                        newy = (int)(ypos + drawheight / 2 - maxPixPerX * x);
+                        newy = (int)(ypos + drawheight / 2 - pixPerY * x);
 
                     if (oldx > 0)
                     {
@@ -244,7 +244,6 @@ namespace GenericGraph
                     int linecount = count;
                     if (bFFT)
                     {
-                        linecount = (int)(linecount / 1d * 1000);
                         linecount = 0;
                     }
                     if ((double)linecount * 8 > 8000 && fDrawLine == false)
