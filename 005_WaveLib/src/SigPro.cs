@@ -182,7 +182,7 @@ namespace WaveLib
 				if(Type.ToLower()=="lowpass") 
 				{
 					/* build frequency and attenuate vectors. */
-					int p = (int)((double)nPole1 * (double)1.1);
+					int p = (int)((double)nPole1 * 1.1);
 					// Lowpass profile: 0 dB up to nPole1, 100 attenuation from 10% above it up to
 					// the last frequency point. For nPole1=1000, the transition is 1000..1100.
 					fc = new float[] {0, nPole1, p, wavebuffer_size/2};
@@ -192,7 +192,7 @@ namespace WaveLib
 				{
 					// Hipass mirrors lowpass, with the transition from 10% below nPole1 up to
 					// nPole1.
-					int p = (int)((double)nPole1 * (double)0.9);
+					int p = (int)((double)nPole1 * 0.9);
 					fc = new float[] {0, p, nPole1, wavebuffer_size/2};
 					at = new float[] {100,    100,   0,  0}; 		
 				}
@@ -200,8 +200,8 @@ namespace WaveLib
 				{
 					// Bandpass keeps nPole1..nPole2 with 10% transition bands on both sides; six
 					// points instead of four, hence array_len=6.
-					int p1 = (int)((double)nPole1 * (double)0.9);
-					int p2 = (int)((double)nPole2 * (double)1.1);
+					int p1 = (int)((double)nPole1 * 0.9);
+					int p2 = (int)((double)nPole2 * 1.1);
 					fc = new float[] {0, p1, nPole1, nPole2, p2, wavebuffer_size/2};
 					at = new float[] {100, 100,  0,   0,   100, 100}; 
 					array_len = 6;
@@ -210,8 +210,8 @@ namespace WaveLib
 				{
 					// Bandstop attenuates between 10% above nPole1 and 10% below nPole2, so nPole2
 					// must exceed nPole1 by more than that margin for the points to rise in order.
-					int p1 = (int)((double)nPole1 * (double)1.1);
-					int p2 = (int)((double)nPole2 * (double)0.9);
+					int p1 = (int)((double)nPole1 * 1.1);
+					int p2 = (int)((double)nPole2 * 0.9);
 					fc = new float[] {0, nPole1, p1, p2, nPole2, wavebuffer_size/2};
 					at = new float[] {0, 0,  100,   100,   0, 0}; 
 					array_len = 6;
@@ -280,7 +280,7 @@ namespace WaveLib
 				BinaryWriter bw = new BinaryWriter(ms);
 				int i = 0;
 
-				double _pulse = 1.0 / 44100.0; // pulse = 1/44100 seconds
+				double _pulse = 1.0 / SAMPLING_RATE; // pulse = 1/44100 seconds
 				double _rim = 0;
 				double _ris = Rise / 1000.0;
 				double _fas = Fall / 1000.0; 
@@ -429,8 +429,8 @@ namespace WaveLib
 
 				// Pulsed noise is always band-passed between nPole1 and nPole2, with the same 10%
 				// transition bands as bandpass above.
-				int p1 = (int)((double)nPole1 * (double)0.9);
-				int p2 = (int)((double)nPole2 * (double)1.1);
+				int p1 = (int)((double)nPole1 * 0.9);
+				int p2 = (int)((double)nPole2 * 1.1);
 				fc = new float[] {0, p1, nPole1, nPole2, p2, wavebuffer_size/2};
 				at = new float[] {100, 100,  0,   0,   100, 100}; 
 

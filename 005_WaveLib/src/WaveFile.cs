@@ -208,7 +208,7 @@ namespace WaveLib {
 					l = ConvertTo32(s1);
 					// Input frame k fills output frames k*44100/rate up to (k+1)*44100/rate, so any
 					// rate makes 44,100 samples a second.
-					for(long j=i/2*44100L/m_wfmt.nSamplesPerSec; j < (i/2+1)*44100L/m_wfmt.nSamplesPerSec; j++)
+					for(long j=i/2*(long)SAMPLING_RATE/m_wfmt.nSamplesPerSec; j < (i/2+1)*(long)SAMPLING_RATE/m_wfmt.nSamplesPerSec; j++)
 					{
 						// Write to the mono stream.
 						if(Ear ==WaveBuffer.Ears.Left || Ear == WaveBuffer.Ears.Both)
@@ -233,7 +233,7 @@ namespace WaveLib {
 					r = ConvertTo32(s2);
 
 					// Write each of the 44,100 sample a second, as in the mono case.
-					for(long j=i/4*44100L/m_wfmt.nSamplesPerSec; j < (i/4+1)*44100L/m_wfmt.nSamplesPerSec; j++)
+					for(long j=i/4*SAMPLING_RATE/m_wfmt.nSamplesPerSec; j < (i/4+1)*SAMPLING_RATE/m_wfmt.nSamplesPerSec; j++)
 					{
 						//Write left.
 						if(Ear == WaveBuffer.Ears.Left || Ear == WaveBuffer.Ears.Both)
@@ -369,7 +369,7 @@ namespace WaveLib {
 						l = m_rdr.ReadInt32();
 
 					// Write each of the 44,100 samples a second, as in Read16.
-					for(long j=i/m_wfmt.nBlockAlign*44100L/m_wfmt.nSamplesPerSec; j < (i/m_wfmt.nBlockAlign+1)*44100L/m_wfmt.nSamplesPerSec; j++)
+					for(long j=i/m_wfmt.nBlockAlign*(long)SAMPLING_RATE/m_wfmt.nSamplesPerSec; j < (i/m_wfmt.nBlockAlign+1)*(long)SAMPLING_RATE/m_wfmt.nSamplesPerSec; j++)
 					{
 						// Write to the mono stream.
 						if(Ear ==WaveBuffer.Ears.Left || Ear == WaveBuffer.Ears.Both)
@@ -403,7 +403,7 @@ namespace WaveLib {
 					}
 
 					// Write each of the 44,100 sample a second, as in Read16.
-					for(long j=i/m_wfmt.nBlockAlign*44100L/m_wfmt.nSamplesPerSec; j < (i/m_wfmt.nBlockAlign+1)*44100L/m_wfmt.nSamplesPerSec; j++)
+					for(long j=i/m_wfmt.nBlockAlign*(long)SAMPLING_RATE/m_wfmt.nSamplesPerSec; j < (i/m_wfmt.nBlockAlign+1)*(long)SAMPLING_RATE/m_wfmt.nSamplesPerSec; j++)
 					{
 						//Write left.
 						if(Ear == WaveBuffer.Ears.Left || Ear == WaveBuffer.Ears.Both)
@@ -428,7 +428,7 @@ namespace WaveLib {
 			int result;
 
 			// A full-scale short maps to MaxAmplitude. For example, 32767 gives 4194304.
-			c = n/ (double)0x7FFF;
+			c = n/ (double)Max16;
 			result = (int)(c * (MaxAmplitude));
 
 			return result;
@@ -439,7 +439,7 @@ namespace WaveLib {
 			double c;
 			int result;
 
-			c = n/ (double)0x7FFF;
+			c = n/ (double)Max16;
 			// A full-scale short maps to 0x7FFFFF. For example, 32767 gives 8388607, and -16384
 			// gives about -4194560.
 			result = (int)(0x7FFFFF * c);
