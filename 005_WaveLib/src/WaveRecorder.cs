@@ -100,8 +100,6 @@ namespace WaveLib
 	  ARSC.ARSCWrite ("Start(): Setting Xfer functions.\r\n");
 	  // The delegates are kept in the fields fnIn and fnOut, so they stay reachable while the
 	  // driver calls them; the input callback passes the same ones to the driver again.
-	  fnIn = new ARSC.XferDelegate(pInputTransfer);
-	  fnOut = new ARSC.XferDelegate(pOutputTransfer);
 	  ARSC.intArscError = ARSC.ar_set_xfer_stdcall(iintDevice, fnIn, fnOut);
 	  if (ARSC.intArscError<0) {throw new ARSC.ARSCException ("Error on Setting Xfer Function(s)", null);}
 	  
