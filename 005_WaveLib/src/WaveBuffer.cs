@@ -414,7 +414,6 @@ namespace WaveLib
       if (ms != null)
         ms.Close();
       
-      float amp, twopif;
       int sa=0;
       try
       {
@@ -424,8 +423,6 @@ namespace WaveLib
         basestream = new System.IO.MemoryStream(SAMPLING_RATE * BYTES_PER_SAMPLE * 2 * nSeconds);
         basewriter = new System.IO.BinaryWriter(basestream);
         writer = new System.IO.BinaryWriter(ms);
-        amp = (float)(1.0 / (float)SAMPLING_RATE);
-        twopif  = 0.0f;
         System.Random oRand = new System.Random(DateTime.Now.Millisecond);
 
         for (int i=0; i<SAMPLING_RATE * nSeconds; i++)
@@ -433,19 +430,18 @@ namespace WaveLib
           // Random.Next excludes its upper bound, so samples fall in [-nLevel, nLevel-1]. Level 0
           // gives all-zero samples, and GetRMS then divides 0 by 0.
           sa = oRand.Next(-nLevel, nLevel);
-          basewriter.Write((int)sa);
+          basewriter.Write(sa);
           // basestream always gets the sample in both channels. Ear routing applies only to ms, so
           // a later SetLevel can switch ears without regenerating the noise.
-          basewriter.Write((int)sa);
+          basewriter.Write(sa);
           if (oEar == Ears.Left || oEar == Ears.Both)
-            writer.Write((int)sa);
+            writer.Write(sa);
           else
             writer.Write((int)0);
           if (oEar == Ears.Right || oEar == Ears.Both)
-            writer.Write((int)sa);
+            writer.Write(sa);
           else
             writer.Write((int)0);
-          twopif += (float)amp;
         }
         // reset to start of the buffers...
         ms.Seek(0, System.IO.SeekOrigin.Begin);
@@ -507,7 +503,7 @@ namespace WaveLib
           n++;
           sum = sum + (dd * dd);
           if (dd != 0)
-            dd = (double)System.Math.Abs(dd);
+            dd = System.Math.Abs(dd);
           if (dd > max) 
             max = dd;
         }
@@ -515,8 +511,8 @@ namespace WaveLib
       // The stream is rewound after reading so later readers of basestream start at the first
       // sample.
       basestream.Seek(0, System.IO.SeekOrigin.Begin);
-      rms = (double)sum/(double)n;
-      RMS = (double)System.Math.Sqrt(rms);
+      rms = sum/n;
+      RMS = System.Math.Sqrt(rms);
       return RMS;
     }
 
@@ -559,14 +555,14 @@ namespace WaveLib
 			  {
 				  ToBePlayed = false;
           Status = WaveStatus.Done;
-				  return (int)0;
+				  return 0;
 			  }
 
         // Stops 8 bytes, one stereo frame, before the end, so the last frame is never returned.
         // With looping, playback restarts at the first frame.
         if (ms.Position < (ms.Length-8))
         {
-          return (int)reader.ReadInt32();
+          return reader.ReadInt32();
         }
 			  else
 			  {
@@ -577,11 +573,11 @@ namespace WaveLib
 					  ARSC.ARSCWrite("Read(): Signal rewind.  Total length [{0}] bytes [{1}] segments.\r\n", ms.Length, (ms.Length/2/4/4410));
 					  ms.Seek(0,System.IO.SeekOrigin.Begin);
             Status = WaveStatus.IsLooping;
-            return (int)reader.ReadInt32();
+            return reader.ReadInt32();
           }
 					ToBePlayed = false;
           Status = WaveStatus.Done;
-					return (int)0;
+					return 0;
 			  } 
       }
       catch (Exception e)
@@ -609,10 +605,10 @@ namespace WaveLib
 
 			basereader = new System.IO.BinaryReader(basestream);
 			double factor=1;
-      // Cast 0 is taken as Peak: for example, newLevel 2097152 with MaxAmplitude 4194304 halves
+      // Peak: for example, newLevel 2097152 with MaxAmplitude 4194304 halves
       // every sample. Any other type scales to RMS: for newLevel 1000 and RMS 250, the factor is
       // 4. A silent buffer has no RMS (NaN) and keeps a factor of 1.
-      if ((int)AmplificationType == 0) // peak...
+      if (AmplificationType == AmplificationTypes.Peak) // peak...
         factor = (double)newLevel / (double)MaxAmplitude;
       else
       {
@@ -620,7 +616,7 @@ namespace WaveLib
         if (RMS > 0)
           factor = (double)newLevel / RMS;
       }
-			nLevel = (int)newLevel;
+			nLevel = newLevel;
 
 			ms.Seek(0, System.IO.SeekOrigin.Begin);
 			basestream.Seek(0, System.IO.SeekOrigin.Begin);
@@ -631,8 +627,8 @@ namespace WaveLib
 				int val1, val2;
 				for (int ind=0; ind<(int)(basestream.Length/8); ind++)
 				{
-					val1 = (int)basereader.ReadInt32();
-					val2 = (int)basereader.ReadInt32();
+					val1 = basereader.ReadInt32();
+					val2 = basereader.ReadInt32();
 
 					val1 = (int)((double)val1*factor);
 					val2 = (int)((double)val2*factor);
@@ -651,11 +647,11 @@ namespace WaveLib
 					// Ear routing is applied here, so Ear changes take effect only on the next
 					// SetLevel.
 					if (oEar == Ears.Left || oEar == Ears.Both)
-						writer.Write((int)val1);
+						writer.Write(val1);
 					else
 						writer.Write((int)0);
 					if (oEar == Ears.Right || oEar == Ears.Both)
-						writer.Write((int)val2);
+						writer.Write(val2);
 					else
 						writer.Write((int)0);
 				}
@@ -729,7 +725,6 @@ namespace WaveLib
 			ms.Write(buf, 0, buf.Length);
 			ms.Seek(0, System.IO.SeekOrigin.Begin);
 			basestream.Seek(0, System.IO.SeekOrigin.Begin);
-			buf = ms.GetBuffer();
 			reader = new System.IO.BinaryReader(ms);
 			writer = new System.IO.BinaryWriter(ms);
 		}
@@ -748,7 +743,7 @@ namespace WaveLib
       BinaryWriter pWriter = new System.IO.BinaryWriter(pOutputFile);
       // The data size assumes 3 bytes per frame for one channel: ms.Length/2 bytes of left-channel
       // data, times 3/4.
-      double len = (double)(ms.Length/2*0.75);
+      double len = ms.Length/2*0.75;
       // Write wave header info into wave file
       pWriter.Write('R');
       pWriter.Write('I');
@@ -790,11 +785,11 @@ namespace WaveLib
 
       // The final stereo frame is skipped, matching Read(). The header size counts it, though.
       int j = (int)((ms.Length/8f)-1f);
-      int peek;
+      int right;
       for (int i=0; i< j; i++)
       {
         pcm_size=reader.ReadInt32();
-        peek=reader.ReadInt32();
+        right=reader.ReadInt32();
         pWriter.Write(pcm_size);
         // Each 4-byte int is written and then the position is stepped back one byte. This keeps
         // the low 3 bytes, and the next write overwrites the top byte, leaving packed 24-bit
@@ -821,7 +816,7 @@ namespace WaveLib
       // Associate a writer with file
       BinaryWriter pWriter = new System.IO.BinaryWriter(pOutputFile);
       // Stereo 24-bit data is 3 bytes for every 4 stored, so the size is ms.Length * 0.75.
-      double len = (double)(ms.Length*0.75);
+      double len = ms.Length*0.75;
       // Write wave header info into wave file
       pWriter.Write('R');
       pWriter.Write('I');
@@ -862,7 +857,7 @@ namespace WaveLib
       pWriter.Write((int)len);
 
       int j = (int)((ms.Length/8f)-1f);
-      int peek;
+      int right;
       int left;
       for (int i=0; i< j; i++)
       {
@@ -871,8 +866,8 @@ namespace WaveLib
         // Each channel is packed to 24 bits by stepping back one byte after each 4-byte write, the
         // same as the mono writer.
         pOutputFile.Position -=1;
-        peek=reader.ReadInt32();
-        pWriter.Write(peek);
+        right=reader.ReadInt32();
+        pWriter.Write(right);
         pOutputFile.Position -=1;
       }
       if (len % 2 == 1)
@@ -939,15 +934,15 @@ namespace WaveLib
       pWriter.Write((int)len);
 
       int j = (int)((ms.Length/8f)-1f);
-      int peek;
+      int right;
       for (int i=0; i< j; i++)
       {
         pcm_size=reader.ReadInt32();
         // With MaxAmplitude-level peaks (2^22), floats reach about 0.5.
         Single s = ((Single)pcm_size/8388607f);
         pWriter.Write(s);
-        peek=reader.ReadInt32();
-        s = ((Single)peek/8388607f);
+        right=reader.ReadInt32();
+        s = ((Single)right/8388607f);
         pWriter.Write(s);
       }
       // A silent frame stands in for the skipped last frame, so the data is as long as the header
@@ -1014,13 +1009,13 @@ namespace WaveLib
       pWriter.Write((int)len);
 
       int j = (int)((ms.Length/8f)-1f);
-      int peek;
+      int right;
       for (int i=0; i< j; i++)
       {
         pcm_size=reader.ReadInt32();
         pWriter.Write(pcm_size);
-        peek=reader.ReadInt32();
-        pWriter.Write(peek);
+        right=reader.ReadInt32();
+        pWriter.Write(right);
       }
       // A silent frame stands in for the skipped last frame, so the data is as long as the header
       // says.
@@ -1041,50 +1036,46 @@ namespace WaveLib
 
       try
       {  
-        // This is 1/44100, the time step in seconds for one sample at SAMPLING_RATE, so twopif is
-        // elapsed time and not a phase.
-        double amp = 2.26757369614512471935e-5;
-        double twopif=0.0;
+        double dt = 1.0 / SAMPLING_RATE;
+        double t=0.0;
         double rise  = Rise/1000;
         double fall  = Fall/1000;
-        // This local ms is a duration in seconds and hides the field, so the stream field is
-        // reached through this.ms.
-        double ms    = (double)nSeconds/1000;
+        double dur   = (double)nSeconds/1000;
         double d2r   = Math.PI/180;
-        double tend = ms;
+        double tend = dur;
         double scale, ramp;
         double phaseoffset = d2r*nPhase;
 
-        this.ms = new System.IO.MemoryStream((int)(ms * SAMPLING_RATE * BYTES_PER_SAMPLE * 2));
+        this.ms = new System.IO.MemoryStream((int)(dur * SAMPLING_RATE * BYTES_PER_SAMPLE * 2));
         writer = new System.IO.BinaryWriter(this.ms);
-        basestream = new System.IO.MemoryStream((int)(ms * SAMPLING_RATE * BYTES_PER_SAMPLE * 2));
+        basestream = new System.IO.MemoryStream((int)(dur * SAMPLING_RATE * BYTES_PER_SAMPLE * 2));
         basewriter = new System.IO.BinaryWriter(basestream);
 
         int sa=0;
-        for (int i=0; i<SAMPLING_RATE*ms; i++)
+        for (int i=0; i<SAMPLING_RATE*dur; i++)
         {
-          scale = Math.Sin(2 * Math.PI * nFreq * twopif + phaseoffset);
+          scale = Math.Sin(2 * Math.PI * nFreq * t + phaseoffset);
           // Raised-cosine ramps: ramp = 0.5*(1 - cos(pi*t/rise)), rising from 0 to 1 over the rise
           // time and mirrored over the fall time. If rise plus fall is longer than the tone, the
           // rise branch wins where they overlap.
-          if (rise > 0f && twopif < rise)
-            ramp = 0.5 * (1 + Math.Cos(d2r*(180+180*(twopif/rise)))); 
-          else if (fall > 0 && twopif > tend - fall)
-            ramp = 0.5 * (1 + Math.Cos(d2r*(180+180*((twopif*-1+tend)/fall)))); 
+          if (rise > 0f && t < rise)
+            ramp = 0.5 * (1 + Math.Cos(d2r*(180+180*(t/rise)))); 
+          else if (fall > 0 && t > tend - fall)
+            ramp = 0.5 * (1 + Math.Cos(d2r*(180+180*((t*-1+tend)/fall)))); 
           else 
             ramp = 1;
           sa = (int)(nLevel * scale * ramp);
-          basewriter.Write((int)sa);
-          basewriter.Write((int)sa);
+          basewriter.Write(sa);
+          basewriter.Write(sa);
           if (oEar == Ears.Left || oEar == Ears.Both)
-            writer.Write((int)sa);
+            writer.Write(sa);
           else
             writer.Write((int)0);
           if (oEar == Ears.Right || oEar == Ears.Both)
-            writer.Write((int)sa);
+            writer.Write(sa);
           else
             writer.Write((int)0);
-          twopif += amp;
+          t += dt;
         }
         // reset to start of the buffers...
         this.ms.Seek(0, System.IO.SeekOrigin.Begin);
@@ -1112,7 +1103,7 @@ namespace WaveLib
       // Freq.
       double N = 8192;
       int lower_freq = 0;
-      int upper_freq = (int)(nFreq/2);
+      int upper_freq = nFreq/2;
       double Ts = N/SampleRate;
       double expTs = (upper_freq-lower_freq)/Ts;
 
@@ -1157,14 +1148,14 @@ namespace WaveLib
             // Shifting left by 8 multiplies by 256, so nLevel is in units of 1/256 of a stored
             // sample. This is the only generator that scales this way.
             sa = sa << 8;  // 24  
-            basewriter.Write((int)sa);  // 32-bit  (write out full length so we don't need to do the foldback thing..)
-            basewriter.Write((int)sa);  // 32-bit 
+            basewriter.Write(sa);  // 32-bit  (write out full length so we don't need to do the foldback thing..)
+            basewriter.Write(sa);  // 32-bit 
             if (oEar == Ears.Left || oEar == Ears.Both)
-              writer.Write((int)sa);
+              writer.Write(sa);
             else
               writer.Write((int)0);
             if (oEar == Ears.Right || oEar == Ears.Both)
-              writer.Write((int)sa);
+              writer.Write(sa);
             else
               writer.Write((int)0);
             t+=dt;
@@ -1195,17 +1186,17 @@ namespace WaveLib
 	
 	    try
 		  { 
-        double amp = 2.26757369614512471935e-5;
-        double twopif=0.0;
+        double dt = 1.0 / SAMPLING_RATE;
+        double t=0.0;
         double rise  = Rise/1000;
         double fall  = Fall/1000;
         double d2r   = Math.PI/180;
-        double ms    = (double)nSeconds/1000;
+        double dur   = (double)nSeconds/1000;
         // Interval is the silent gap in ms. Mend, the capacity hint, counts three pulses and two
         // gaps.
         double Ms    = (double)Interval/1000;
-        double tend  = ms;
-        double Mend  = ms + Ms + ms + Ms + ms;
+        double tend  = dur;
+        double Mend  = dur + Ms + dur + Ms + dur;
         double scale, ramp;
         double phaseoffset = d2r * nPhase;
 
@@ -1215,40 +1206,38 @@ namespace WaveLib
         basewriter =  new System.IO.BinaryWriter(basestream);
 
         ArrayList sine = new ArrayList();
-        int i,j,sa;
+        int i,sa;
         // One pulse is computed once without the ramp and reused for all three pulses, so each
         // pulse starts at the same phase.
-        for (i=0; i<SAMPLING_RATE*ms; i++)
+        for (i=0; i<SAMPLING_RATE*dur; i++)
         {
-          scale = (float)nLevel * Math.Sin(2 * Math.PI * nFreq * twopif + phaseoffset);
-          twopif += amp;
+          scale = (float)nLevel * Math.Sin(2 * Math.PI * nFreq * t + phaseoffset);
+          t += dt;
           sine.Add(scale);
         }
 
-        j=0;
-        twopif=0f;
+        t=0f;
         foreach (double f in sine)
         {
-          if (rise > 0f && twopif < rise)
-            ramp = 0.5 * (1 + Math.Cos(d2r*(180+180*(twopif/rise)))); 
-          else if (fall > 0 && twopif > tend - fall)
-            ramp = 0.5 * (1 + Math.Cos(d2r*(180+180*((twopif*-1+tend)/fall)))); 
+          if (rise > 0f && t < rise)
+            ramp = 0.5 * (1 + Math.Cos(d2r*(180+180*(t/rise)))); 
+          else if (fall > 0 && t > tend - fall)
+            ramp = 0.5 * (1 + Math.Cos(d2r*(180+180*((t*-1+tend)/fall)))); 
           else 
             ramp = 1;
           sa = (int)(f * ramp);
           if (oEar == Ears.Left || oEar == Ears.Both)
-            writer.Write((int)sa);
+            writer.Write(sa);
           else
             writer.Write((int)0);
           if (oEar == Ears.Right || oEar == Ears.Both)
-            writer.Write((int)sa);
+            writer.Write(sa);
           else
             writer.Write((int)0);
-          basewriter.Write((int)sa);
-          basewriter.Write((int)sa);
+          basewriter.Write(sa);
+          basewriter.Write(sa);
 
-          twopif += amp;
-          j++;
+          t += dt;
         }
         for (i=0; i<SAMPLING_RATE*Ms; i++)
         {
@@ -1258,30 +1247,28 @@ namespace WaveLib
           basewriter.Write((int)0);
         }
 
-        j=0;
-        twopif=0f;
+        t=0f;
         foreach (double f in sine)
         {
-          if (rise > 0f && twopif < rise)
-            ramp = 0.5 * (1 + Math.Cos(d2r*(180+180*(twopif/rise)))); 
-          else if (fall > 0 && twopif > tend - fall)
-            ramp = 0.5 * (1 + Math.Cos(d2r*(180+180*((twopif*-1+tend)/fall)))); 
+          if (rise > 0f && t < rise)
+            ramp = 0.5 * (1 + Math.Cos(d2r*(180+180*(t/rise)))); 
+          else if (fall > 0 && t > tend - fall)
+            ramp = 0.5 * (1 + Math.Cos(d2r*(180+180*((t*-1+tend)/fall)))); 
           else 
             ramp = 1;
           sa = (int)(f * ramp);
           if (oEar == Ears.Left || oEar == Ears.Both)
-            writer.Write((int)sa);
+            writer.Write(sa);
           else
             writer.Write((int)0);
           if (oEar == Ears.Right || oEar == Ears.Both)
-            writer.Write((int)sa);
+            writer.Write(sa);
           else
             writer.Write((int)0);
-          basewriter.Write((int)sa);
-          basewriter.Write((int)sa);
+          basewriter.Write(sa);
+          basewriter.Write(sa);
 
-          twopif += amp;
-          j++;
+          t += dt;
         }
         // The second gap is Interval long, as the first.
         for (i=0; i<SAMPLING_RATE*Ms; i++)
@@ -1291,30 +1278,28 @@ namespace WaveLib
           basewriter.Write((int)0);
           basewriter.Write((int)0);
         }
-        j=0;
-        twopif=0f;
+        t=0f;
         foreach (double f in sine)
         {
-          if (rise > 0f && twopif < rise)
-            ramp = 0.5 * (1 + Math.Cos(d2r*(180+180*(twopif/rise)))); 
-          else if (fall > 0 && twopif > tend - fall)
-            ramp = 0.5 * (1 + Math.Cos(d2r*(180+180*((twopif*-1+tend)/fall)))); 
+          if (rise > 0f && t < rise)
+            ramp = 0.5 * (1 + Math.Cos(d2r*(180+180*(t/rise)))); 
+          else if (fall > 0 && t > tend - fall)
+            ramp = 0.5 * (1 + Math.Cos(d2r*(180+180*((t*-1+tend)/fall)))); 
           else 
             ramp = 1;
           sa = (int)(f * ramp);
           if (oEar == Ears.Left || oEar == Ears.Both)
-            writer.Write((int)sa);
+            writer.Write(sa);
           else
             writer.Write((int)0);
           if (oEar == Ears.Right || oEar == Ears.Both)
-            writer.Write((int)sa);
+            writer.Write(sa);
           else
             writer.Write((int)0);
-          basewriter.Write((int)sa);
-          basewriter.Write((int)sa);
+          basewriter.Write(sa);
+          basewriter.Write(sa);
 
-          twopif += amp;
-          j++;
+          t += dt;
         }
 
         // reset to start of the buffers...
