@@ -1,6 +1,6 @@
 /*
  * Stand-in for arsc.dll, the sound-card driver that WaveLib plays and records through
- * (005_WaveLib/src/ARSC.cs). The card can't be had here, so this is one loopback device:
+ * (WaveLib/src/ARSC.cs). The card can't be had here, so this is one loopback device:
  * what is written to the output segments comes back in the input segments.
  * Only the functions WaveLib calls are here; WaveLib.dll.config maps each decorated
  * name (_ar_io_start@4 ...) to these plain ones.

@@ -1,6 +1,6 @@
 /*
  * Stand-in for sigpro.dll, the signal-processing library that WaveLib calls
- * (005_WaveLib/src/SigPro.cs) and the wave graph uses for its spectrum. That library can't
+ * (WaveLib/src/SigPro.cs) and the wave graph uses for its spectrum. That library can't
  * be had here, so this file does the same work for the functions that are called:
  *   sp_randseed, sp_rand, sp_randn   random numbers (uniform [0,1) and normal N(0,1))
  *   sp_linspace                      evenly spaced points, both ends included
