@@ -750,7 +750,7 @@ namespace SelvaLix
 					for(int i=0;i<mainmenu.def.PrimaryStims.Count;i++)
 					{
 						progress.Increment();
-						temp2 = (Stim)mainmenu.def.PrimaryStims[i];
+						temp2 = mainmenu.def.PrimaryStims[i];
 
 						if(temp2.strType=="PAUSE")
 						{
@@ -769,8 +769,7 @@ namespace SelvaLix
 						else if(temp2.nFreq > 0)
 						{
 							
-							Stim temp = (Stim)mainmenu.def.PrimaryStims[i];
-							temp2 = new Stim();
+							Stim temp = mainmenu.def.PrimaryStims[i];
 							temp2 = temp.Clone();
 							temp2.strEar = temp.strEar;
 							temp2.nFreq = temp.nFreq;
@@ -872,7 +871,6 @@ namespace SelvaLix
 						else if(temp2.nFreq > 0)
 						{
 							Stim temp = (Stim)mainmenu.def.SecondaryStims[i];
-							temp2 = new Stim();
 							temp2 = temp.Clone();
 							temp2.buffer = new WaveBuffer();
 							mainmenu.CreateStim(ref temp2);
@@ -1244,8 +1242,7 @@ namespace SelvaLix
 					{
 						foreach(Button b in mainmenu.def.Buttons)
 						{
-							ButtonTag tag = new ButtonTag();
-							tag = (ButtonTag)b.Tag;
+							ButtonTag tag = (ButtonTag)b.Tag;
 							List.Add(tag.strCat);
 						}
 					}
@@ -1526,8 +1523,7 @@ namespace SelvaLix
 						}
 						else
 						{
-							string result = String.Format("Threshold: {0}  SD: {1}",Secondary.CurrentStim.fThreshold.ToString("####.##"),PrimaryAR.standardError.ToString("####.##"));
-							return result;
+							return String.Format("Threshold: {0}  SD: {1}",Secondary.CurrentStim.fThreshold.ToString("####.##"),PrimaryAR.standardError.ToString("####.##"));
 						}
 					}
 					else
@@ -1548,8 +1544,7 @@ namespace SelvaLix
 						}
 						else
 						{
-							string result = String.Format("Threshold: {0}  SD: {1}",Primary.CurrentStim.fThreshold.ToString("####.##"),PrimaryAR.standardError.ToString("####.##"));
-							return result;
+							return String.Format("Threshold: {0}  SD: {1}",Primary.CurrentStim.fThreshold.ToString("####.##"),PrimaryAR.standardError.ToString("####.##"));
 						}
 					}
 				case "LowPass":
@@ -2341,7 +2336,6 @@ namespace SelvaLix
 			{
 				timerCatch.Stop();
 				timer.Stop();
-				Button b = (Button)sender;
 				strButton = game.strButtonClicked.ToLower();
 				if(strButton.ToLower()=="respond") return;
 				// A press made while the stimulus is still playing is not scored yet. timer3 polls
@@ -3314,7 +3308,7 @@ namespace SelvaLix
 							// If listRes holds "perf", the column shows Correct /
 							// Freq × 100, for example 3 of 4 giving 75.0. Otherwise it shows Freq
 							// / Total × 100. A zero denominator shows "0".
-							double temp = ((double)(s.Correct)) / (double)s.Freq * 100;
+							double temp = (double)s.Correct / s.Freq * 100;
 							t.SubItems.Add(temp.ToString("###.0"));
 						}
 						else t.SubItems.Add("0");
@@ -3323,7 +3317,7 @@ namespace SelvaLix
 					{
 						if(s.Total != 0)
 						{
-							double temp = ((double)(s.Freq) / s.Total) * 100;
+							double temp = (s.Freq / s.Total) * 100;
 							t.SubItems.Add(temp.ToString("###.0"));
 						}
 						else t.SubItems.Add("0");
@@ -3397,11 +3391,9 @@ namespace SelvaLix
 			output.WriteLine("%Primary");
 			foreach(Stim s in mainmenu.def.PrimaryStims)
 			{
-				Stim s1 = s;
-
-				if(s1 is ComplexStim)
+				if(s is ComplexStim)
 				{
-					ComplexStim s2 = (ComplexStim)s1;
+					ComplexStim s2 = (ComplexStim)s;
 
 					output.WriteLine("ComplexStim {0}  {1}",s2.nTotalLength,s2.nNumberOfStims);
 					foreach(object o1 in s2.listStims)
@@ -3412,7 +3404,7 @@ namespace SelvaLix
 				}
 				else
 				{
-					output.WriteLine("%" + s1.strFile);
+					output.WriteLine("%" + s.strFile);
 				}
 			}
 			output.WriteLine("%Secondary");
@@ -3498,7 +3490,7 @@ namespace SelvaLix
 			string strS;
 			string strLvl = Primary.nCurrentLevel.ToString();
 			// When AmpType is −1, the level is shown and written as "?".
-			if((int)Primary.CurrentStim.AmpType==-1) strLvl = "?";
+			if(Primary.CurrentStim.AmpType==AmplificationTypes.None) strLvl = "?";
 			ListViewItem item = new ListViewItem();
 			item.Text = pt;
 			item.SubItems.Add(strLvl);
@@ -3692,7 +3684,7 @@ namespace SelvaLix
 
 		private void ShowPrimaryLevel(int nLevel)
 		{
-			if((int)Primary.CurrentStim.AmpType != -1)
+			if(Primary.CurrentStim.AmpType != AmplificationTypes.None)
 				txtLevel.Text = nLevel.ToString();
 			else txtLevel.Text = "?";
 
