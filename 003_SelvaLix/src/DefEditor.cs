@@ -9,7 +9,7 @@ namespace SelvaLix
 	public partial class DefEditor : System.Windows.Forms.Form
 	{
 		/// <summary>
-		/// Designer-built layout; handlers wired here must exist elsewhere in the class.
+		/// Designer-built layout; its handlers are in DefEditorHandlers.cs.
 		/// </summary>
 		private void InitializeComponent()
 		{
@@ -262,7 +262,7 @@ namespace SelvaLix
 			this.PS10lbl = new System.Windows.Forms.Label();
 			this.rdPeak = new System.Windows.Forms.RadioButton();
 			this.rdRms = new System.Windows.Forms.RadioButton();
-			this.tbAtteunate = new System.Windows.Forms.TextBox();
+			this.tbAttenuate = new System.Windows.Forms.TextBox();
 			this.pnlMode = new System.Windows.Forms.Panel();
 			this.tabControl1.SuspendLayout();
 			this.tabConstants.SuspendLayout();
@@ -1104,7 +1104,7 @@ namespace SelvaLix
 			// tabPrimary
 			// 
 			this.tabPrimary.Controls.Add(this.pnlMode);
-			this.tabPrimary.Controls.Add(this.tbAtteunate);
+			this.tabPrimary.Controls.Add(this.tbAttenuate);
 			this.tabPrimary.Controls.Add(this.PS10lbl);
 			this.tabPrimary.Controls.Add(this.PS9lbl);
 			this.tabPrimary.Controls.Add(this.btnPrimaryDown);
@@ -2240,7 +2240,7 @@ namespace SelvaLix
 			this.txtFeedHgt.Name = "txtFeedHgt";
 			this.txtFeedHgt.Size = new System.Drawing.Size(56, 20);
 			this.txtFeedHgt.TabIndex = 7;
-			this.txtFeedHgt.TextChanged += new System.EventHandler(this.textBox4_TextChanged);
+			this.txtFeedHgt.TextChanged += new System.EventHandler(this.txtFeedHgt_TextChanged);
 			this.txtFeedHgt.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.txtFeedY_KeyPress);
 			// 
 			// label18
@@ -2780,13 +2780,13 @@ namespace SelvaLix
 			this.rdRms.UseVisualStyleBackColor = true;
 			this.rdRms.Visible = false;
 			// 
-			// tbAtteunate
+			// tbAttenuate
 			// 
-			this.tbAtteunate.Location = new System.Drawing.Point(432, 161);
-			this.tbAtteunate.Name = "tbAtteunate";
-			this.tbAtteunate.Size = new System.Drawing.Size(100, 20);
-			this.tbAtteunate.TabIndex = 58;
-			this.tbAtteunate.Visible = false;
+			this.tbAttenuate.Location = new System.Drawing.Point(432, 161);
+			this.tbAttenuate.Name = "tbAttenuate";
+			this.tbAttenuate.Size = new System.Drawing.Size(100, 20);
+			this.tbAttenuate.TabIndex = 58;
+			this.tbAttenuate.Visible = false;
 			// 
 			// pnlMode
 			// 

@@ -264,7 +264,7 @@ namespace SelvaLix
 		private System.Windows.Forms.Label PS10lbl;
 		private System.Windows.Forms.RadioButton rdPeak;
 		private System.Windows.Forms.RadioButton rdRms;
-		private System.Windows.Forms.TextBox tbAtteunate;
+		private System.Windows.Forms.TextBox tbAttenuate;
 		private System.Windows.Forms.Panel pnlMode;
 
 		/// <summary>
@@ -544,7 +544,7 @@ namespace SelvaLix
 			chkCL.Checked = def.bCL;
 			chkCL_CheckedChanged(chkCL,EventArgs.Empty);
 			CLButtons.Text = Str(def.nCLButtons);
-			cmbButtonLayout.Text = def.CLButtonsLayout==1 ? "ISO Layout" : "Default";
+			cmbButtonLayout.Text = def.CLButtonsLayout==(int)ButtonLayout.ISO ? "ISO Layout" : "Default";
 			cmbUseAdaptive.Text = def.CLUseAdaptive ? "Yes" : "No";
 			CLAnchored.Text = def.bAnchoredTrials ? "Yes" : "No";
 
@@ -614,7 +614,7 @@ namespace SelvaLix
 			def.nChangeFeedback = Num(txtChangeFeedback);
 
 			def.nCLButtons = Num(CLButtons);
-			def.CLButtonsLayout = Is(cmbButtonLayout,"ISO Layout") ? 1 : 0;
+			def.CLButtonsLayout = Is(cmbButtonLayout,"ISO Layout") ? (int)ButtonLayout.ISO : (int)ButtonLayout.Default;
 			def.CLUseAdaptive = Is(cmbUseAdaptive,"Yes");
 			def.bAnchoredTrials = Is(CLAnchored,"Yes");
 
@@ -890,7 +890,7 @@ namespace SelvaLix
 			}
 			bool wav = StimType(primary)=="wave";
 			if(primary)
-				btnPSBrowse.Visible = PS9lbl.Visible = PS10lbl.Visible = pnlMode.Visible = rdPeak.Visible = rdRms.Visible = tbAtteunate.Visible = wav;
+				btnPSBrowse.Visible = PS9lbl.Visible = PS10lbl.Visible = pnlMode.Visible = rdPeak.Visible = rdRms.Visible = tbAttenuate.Visible = wav;
 			else
 				btnSSBrowse.Visible = wav;
 		}
@@ -935,8 +935,8 @@ namespace SelvaLix
 			if(primary)
 			{
 				s.AmpType = rdRms.Checked ? AmplificationTypes.RMS : AmplificationTypes.Peak;
-				if(tbAtteunate.Text.Trim().Length>0)
-					s.attenuation = float.Parse(tbAtteunate.Text.Trim(),CultureInfo.InvariantCulture);
+				if(tbAttenuate.Text.Trim().Length>0)
+					s.attenuation = float.Parse(tbAttenuate.Text.Trim(),CultureInfo.InvariantCulture);
 			}
 		}
 
@@ -966,7 +966,7 @@ namespace SelvaLix
 				strPSDir = s.strStimDirectory;
 				rdRms.Checked = s.AmpType==AmplificationTypes.RMS;
 				rdPeak.Checked = !rdRms.Checked;
-				tbAtteunate.Text = Str(s.attenuation);
+				tbAttenuate.Text = Str(s.attenuation);
 			}
 			else
 				strSSDir = s.strStimDirectory;
@@ -1182,7 +1182,7 @@ namespace SelvaLix
 			e.Handled = !char.IsDigit(e.KeyChar) && !char.IsControl(e.KeyChar);
 		}
 
-		private void textBox4_TextChanged(object sender, System.EventArgs e)
+		private void txtFeedHgt_TextChanged(object sender, System.EventArgs e)
 		{
 			// the height is taken with the other feedback dimensions when the file is saved
 		}

@@ -124,7 +124,7 @@ namespace SelvaLix.Tests
             Choose(ed, "rdoPsWav");
             Assert.True(Get<Button>(ed, "btnPSBrowse").Visible);
             Assert.False(Get<TextBox>(ed, "PS5txt").Visible);
-            Set(ed, "PS1txt", "ba.wav", "PS2txt", "cons", "PS3txt", "3", "PS4txt", "55", "PS6txt", "right", "tbAtteunate", "6.5");
+            Set(ed, "PS1txt", "ba.wav", "PS2txt", "cons", "PS3txt", "3", "PS4txt", "55", "PS6txt", "right", "tbAttenuate", "6.5");
             Choose(ed, "rdRms");
             Click(ed, "btnPSAdd");
             Click(ed, "btnPrimaryUp");
