@@ -440,7 +440,6 @@ namespace SelvaLix
 				foreach( Stim s in mainmenu.def.PrimaryStims )
 				{
 					CLData cld = new CLData();
-					cld.s = new Stim();
 
 					if( !mainmenu.def.bFrequencyShaping )
 					{
@@ -1449,7 +1448,7 @@ namespace SelvaLix
 		private int GetLoudnessFromButton( int x )
 		{
 			int iMax = nButtons-1;
-			double scale = 50.0/(double)(iMax);
+			double scale = 50.0/iMax;
 			int loudness = (int)((iMax-(double)x)*scale);
 			return loudness;
 		}
@@ -1489,9 +1488,7 @@ namespace SelvaLix
 			int ret = (int)(f/2.5);
 			if( f%2.5 > 0.5 )
 				ret++;
-			f = ret * 2.5F;
-			
-			return f;
+			return ret * 2.5F;
 		}
 
 		private void WriteResponse( int x )
@@ -1499,7 +1496,7 @@ namespace SelvaLix
 			int iMax = nButtons-1;
 			// This uses the same mapping as GetLoudnessFromButton, but the value is kept as a
 			// double in the log.
-			double scale = 50.0/(double)(iMax);
+			double scale = 50.0/iMax;
 			double loudness = (iMax-(double)x)*scale;
 			string msg = string.Format( "{0},{1},{2}", txtPrimary.Text, txtLevel.Text, loudness );
 			output.WriteLine( msg );

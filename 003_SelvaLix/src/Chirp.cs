@@ -1103,8 +1103,7 @@ namespace SelvaLix
 		/// </summary>
 		private void WriteCal(StreamWriter s, ChirpCal cal, int Freq)
 		{
-			int i = Freq;
-			double g = (double) cal.Cal[i];
+			double g = (double) cal.Cal[Freq];
 			
 			s.WriteLine(g.ToString("#####.00"));
 			
@@ -1128,7 +1127,7 @@ namespace SelvaLix
 
 			int level = int.Parse(txtTestLevel.Text);
 			int freq = int.Parse(txtTestFreq.Text);
-			double gain = mainmenu.GetV2(level, freq, "both");  
+			int gain = mainmenu.GetV2(level, freq, "both");  
 
 			// GetV2 returns -1 when no calibration is available for this level and frequency.
 			if (gain == -1)
@@ -1146,7 +1145,7 @@ namespace SelvaLix
 			player.Signals[0] = new WaveLib.WaveBuffer();
 			player.Signals[0].AmplificationType = WaveLib.AmplificationTypes.Peak;
 			player.Signals[0].Tone(nMag, freq, 0, 4000, 20, 20, WaveBuffer.Ears.Both, true);
-			player.Signals[0].SetLevel((int) gain);
+			player.Signals[0].SetLevel(gain);
 			player.Signals[0].Play();
 
 			sbStatus.Text = "Test Tone";
@@ -1199,10 +1198,9 @@ namespace SelvaLix
 			int i = 1;
 			foreach (Stim s in mainmenu.def.PrimaryStims)
 			{
-				Stim st = (Stim) s;
-				if (! (st is ComplexStim))
+				if (! (s is ComplexStim))
 					continue;
-				ComplexStim cs = (ComplexStim) st;
+				ComplexStim cs = (ComplexStim) s;
 
 				for (int j=0; j<cs.nNumberOfStims; ++j)
 				{
@@ -1220,10 +1218,9 @@ namespace SelvaLix
 			i = 1;
 			foreach (Stim s in mainmenu.def.SecondaryStims)
 			{
-				Stim st = (Stim) s;
-				if (! (st is ComplexStim))
+				if (! (s is ComplexStim))
 					continue;
-				ComplexStim cs = (ComplexStim) st;
+				ComplexStim cs = (ComplexStim) s;
 
 				for (int j=0; j<cs.nNumberOfStims; ++j)
 				{

@@ -79,12 +79,10 @@ namespace SelvaLix
 		/// </summary>
 		public int CalcInt(double db,int Freq)
 		{
-			int i=Freq;
 			try
 			{
-				double iout=Ref+(double)Cal[i];
-				int ret =(int)(MaxIntegerValue*Math.Pow(10,(db-iout)/20));
-				return ret;
+				double iout=Ref+(double)Cal[Freq];
+				return (int)(MaxIntegerValue*Math.Pow(10,(db-iout)/20));
 			}
 			catch(Exception e)
 			{
@@ -96,8 +94,7 @@ namespace SelvaLix
 
 		public double GetMax(int Freq)
 		{
-			double ret=Ref+(double)Cal[Freq];
-			return ret;
+			return Ref+(double)Cal[Freq];
 		}
 	}
 }
