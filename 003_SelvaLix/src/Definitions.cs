@@ -126,7 +126,7 @@ namespace SelvaLix
 			nIntervalLen=2000;
 			nIntervalSpace=250;
 			nMaxLevel=120;
-			nNumberOfTrials=((-1));
+			nNumberOfTrials=-1;
 			nStopMode=0;
 			nStopReversals=6;
 			nChangeReversals=5;
@@ -196,7 +196,7 @@ namespace SelvaLix
 			nIntervalLen=2000;
 			nIntervalSpace=250;
 			nMaxLevel=120;
-			nNumberOfTrials=((-1));
+			nNumberOfTrials=-1;
 			nStopMode=0;
 			nStopReversals=6;
 			nChangeReversals=5;

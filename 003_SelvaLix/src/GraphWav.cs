@@ -164,11 +164,10 @@ namespace SelvaLix
 				fft[i++]=(float)val;
 				br.ReadInt32();
 			}
-			int error=0;
 		// The array is pinned so the native routine gets a stable pointer.
 		fixed(float* k=&fft[0])
 			{
-				error=SigPro.sp_rcfft(k,len2);
+				SigPro.sp_rcfft(k,len2);
 			}
 			j=0;
 			// Each step consumes two entries, squaring and summing them. Plotting starts at entry
@@ -177,7 +176,7 @@ namespace SelvaLix
 			{
 				double temp=fft[pos]*fft[pos]+fft[pos+1]*fft[pos+1];
 				j++;
-				if(j==(8))
+				if(j==8)
 				{
 				graph2.AddPoint(0,Math.Sqrt(temp));
 				j=0;

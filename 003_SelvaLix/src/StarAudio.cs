@@ -165,7 +165,6 @@ namespace SelvaLix
                     MessageBox.Show(res, "There was an error reading the results file!");
             }
             InitStims();
-            int nNumberOfStims = run.Stims.Count;
             InitResultScreen();
             if (mainmenu.def.bInterval)
                 InitInterval();
@@ -288,7 +287,6 @@ namespace SelvaLix
 				{
 					foreach (Stim s in mainmenu.def.PrimaryStims)
 					{
-						current				= new Stim();
 						current				= s.Clone();
 						current.strEar		= s.strEar;
 						current.nMethod 	= i;
@@ -611,8 +609,7 @@ namespace SelvaLix
 		}
 		private Action EvaluateResponse(bool b)
 		{
-			Action action = ar.AddResponse(b, run.nCurrentLevel);
-			return action;
+			return ar.AddResponse(b, run.nCurrentLevel);
 		}
 		private void Complete()
 		{
@@ -871,10 +868,10 @@ namespace SelvaLix
                 nLevel = -15;
 			if (nLevel > mainmenu.def.nMaxLevel)
 				nLevel							= mainmenu.def.nMaxLevel;
-			int nDb								= mainmenu.GetV2(nLevel, run.CurrentStim.nFreq, run.CurrentStim.strEar);
-			if (nDb > mainmenu.MaxAmplitude)
-				nDb 							= mainmenu.MaxAmplitude;
-			return nDb;
+			int nAmplitude								= mainmenu.GetV2(nLevel, run.CurrentStim.nFreq, run.CurrentStim.strEar);
+			if (nAmplitude > mainmenu.MaxAmplitude)
+				nAmplitude 							= mainmenu.MaxAmplitude;
+			return nAmplitude;
 		}
 		private void DoNonInterval()
 		{
@@ -1517,10 +1514,10 @@ namespace SelvaLix
 				n2								= 5;
 			else if (n2 > mainmenu.CalDb)
 				n2								= (int)mainmenu.CalDb;
-			double n							= mainmenu.GetV2(n2, 1000, "both");
+			int n								= mainmenu.GetV2(n2, 1000, "both");
             if (n > mainmenu.MaxAmplitude)
                 n = mainmenu.MaxAmplitude;
-			player.Signals[1].SetLevel((int)n);
+			player.Signals[1].SetLevel(n);
 			player.Signals[1].Play();
 			player.Play();
 			return true;

@@ -50,7 +50,6 @@ namespace SelvaLix
             listLeft.ColumnClick +=new ColumnClickEventHandler(listLeft_ColumnClick);
          
             ColumnHeader colUserHeader = new ColumnHeader();
-            colUserHeader = new ColumnHeader();
             colUserHeader.Text = "Method";
             // A width of -2 auto-sizes each column to fit its header text.
             colUserHeader.Width = -2;
@@ -912,10 +911,10 @@ namespace SelvaLix
             gr.DrawString(Star.outfile.Name, font, blk, 0, 0);
             gr.DrawString(Star.mainmenu.txtName.Text, font, blk, 0, 10);
 
-            gr.DrawString("Audiogram", font, blk, (float)(w/2-40), (float)(h*.05));
+            gr.DrawString("Audiogram", font, blk, w/2-40, (float)(h*.05));
             gr.DrawString("Frequency (Hz)", font, blk, w/2-50, (float)(h*.95));
 
-            gr.DrawString("HL", font, blk, (float)(.05*w), (float)(h/2));
+            gr.DrawString("HL", font, blk, (float)(.05*w), h/2);
             gr.DrawString("(dB SPL)", font, blk, 0, (float)(h/2 + .05*h));
 
             for(int i=1; i<9; i++) {
@@ -930,7 +929,7 @@ namespace SelvaLix
             int level = 250;
             for(int i=2; i<8; i++) 
             {
-                gr.DrawString(level.ToString(), font, blk, (float)(i*w/9-10), top+(8*h)/9);
+                gr.DrawString(level.ToString(), font, blk, i*w/9-10, top+(8*h)/9);
                 level *= 2;
             }
 
@@ -964,7 +963,7 @@ namespace SelvaLix
                 float yvalue = (ymax-ymin)/140;
                 // Inverts the threshold so that 140 dB is at the top. For h = 396: yvalue = (352 -
                 // 44) / 140 = 2.2. A 40 dB threshold gives y = 100 * 2.2 + 44 = 264.
-                y = (float)((140-y)*yvalue + (h/9));
+                y = (140-y)*yvalue + (h/9);
 
                 // Symbols 1 and 2 are finished left and right thresholds, joined by lines to the
                 // previous point of the same ear. Symbols 3 and 4 are in-progress points and are

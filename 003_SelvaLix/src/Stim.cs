@@ -186,7 +186,7 @@ namespace SelvaLix
 			MemoryStream newmem = new MemoryStream(size);
 			BinaryWriter newWriter = new BinaryWriter(newmem);
 			newmem.Seek(0,SeekOrigin.Begin);
-			double MS=1.0/44100;
+			double SamplePeriod=1.0/44100;
 			double CurrentTime=0;
 			int data;
 			BinaryReader[] readers = new BinaryReader[nNumberOfStims];
@@ -200,8 +200,8 @@ namespace SelvaLix
 			}
 			while(CurrentTime<(nTotalLength/1000.0))
 			{
-				int lookright=0;
-				int lookleft=0;
+				int sumLeft=0;
+				int sumRight=0;
 				for(int i=0;i<nNumberOfStims;i++)
 				{
 					// A member contributes while the time lies within its nStart to nStop in
@@ -212,14 +212,14 @@ namespace SelvaLix
 						data=readers[i].ReadInt32();
 						// Channels are summed as Int32 with no scaling, written in the same order
 						// they are read.
-						lookright+=data;
+						sumLeft+=data;
 						data=readers[i].ReadInt32();
-						lookleft+=data;
+						sumRight+=data;
 					}
 				}
-				newWriter.Write(lookright);
-				newWriter.Write(lookleft);
-				CurrentTime+=MS;
+				newWriter.Write(sumLeft);
+				newWriter.Write(sumRight);
+				CurrentTime+=SamplePeriod;
 			}
             // The mix replaces this stim's own buffer.
             buffer.ManualBuffer(ref newmem);
